@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AN2K_NET_WRAPPER;
 using GBMSAPI_NET;
+using GBMSAPI_NET_Defines = GBMSAPI_NET.GBMSAPI_NET_Defines;
 
 namespace LanraRix
 {
