@@ -1,5 +1,37 @@
-// Stand-in for the scanner SDK GBMSAPI_NET, which is not to be had: the scanned-object
-// classification (object ID to type flag).
+// Stand-in for the scanner SDK GBMSAPI_NET, which is not to be had: its error codes, the
+// scanned-object classification (object ID to type flag) and the names the form reads from it.
+namespace GBMSAPI_NET.GBMSAPI_NET_Defines
+{
+    public static class GBMSAPI_NET_ErrorCodesDefines
+    {
+        public class GBMSAPI_NET_ErrorCodes
+        {
+            public const int GBMSAPI_NET_ERROR_CODE_OK = 0;
+            public const int GBMSAPI_NET_ERROR_CODE_USB_DRIVER = 1;
+            public const int GBMSAPI_NET_ERROR_CODE_DEVICE_NOT_FOUND = 2;
+            public const int GBMSAPI_NET_ERROR_CODE_USB_THREAD = 3;
+            public const int GBMSAPI_NET_ERROR_CODE_WRONG_PARAMETERS = 4;
+            public const int GBMSAPI_NET_ERROR_CODE_SCANNER_NOT_CONFIGURED = 5;
+            public const int GBMSAPI_NET_ERROR_CODE_DEVICE_NOT_RESPONDING = 6;
+            public const int GBMSAPI_NET_ERROR_CODE_SCANNER_COMMUNICATION = 7;
+            public const int GBMSAPI_NET_ERROR_CODE_UNAVAILABLE_OPTION = 8;
+            public const int GBMSAPI_NET_ERROR_CODE_SPECIFIC_DLL_NOT_LOADED = 9;
+            public const int GBMSAPI_NET_ERROR_CODE_METHOD_NOT_SUPPORTED = 10;
+            public const int GBMSAPI_NET_ERROR_CODE_OBJECT_TYPE_NOT_SUPPORTED = 11;
+            public const int GBMSAPI_NET_ERROR_CODE_SCAN_AREA_NOT_SUPPORTED = 12;
+            public const int GBMSAPI_NET_ERROR_CODE_ACQ_THREAD = 13;
+            public const int GBMSAPI_NET_ERROR_CODE_ACQ_ALREADY_STARTED = 14;
+            public const int GBMSAPI_NET_ERROR_CODE_FEATURE_NOT_SUPPORTED = 15;
+            public const int GBMSAPI_NET_ERROR_CODE_CURRENT_DEVICE_NOT_SET = 16;
+            public const int GBMSAPI_NET_ERROR_CODE_MEMORY_ALLOCATION = 17;
+            public const int GBMSAPI_NET_ERROR_CODE_GENERIC = 18;
+            public const int GBMSAPI_NET_ERROR_CODE_EXCEPTION = 19;
+            public const int GBMSAPI_NET_ERROR_CODE_INTERNAL = 20;
+            public const string GBMSAPI_NET_ERROR_CODE_EXCEPTION_STRING = "Exception in the scanner library";
+        }
+    }
+}
+
 namespace GBMSAPI_NET.GBMSAPI_NET_Defines.GBMSAPI_NET_DeviceCharacteristicsDefines
 {
     public static class GBMSAPI_NET_ScanObjectsUtilities
@@ -28,4 +60,41 @@ namespace GBMSAPI_NET.GBMSAPI_NET_Defines.GBMSAPI_NET_DeviceCharacteristicsDefin
             return 0;
         }
     }
+
+    /// <summary>Image types of the joint and tip objects, equal to their type flags.</summary>
+    public enum OBJ_TYPE : uint
+    {
+        OBJECT_TYPE_ROLLED_JOINT_FINGER_FV1 = 0x400,
+        OBJECT_TYPE_FLAT_JOINT_FINGER_FV2 = 0x800,
+        OBJECT_TYPE_FLAT_JOINT_FINGER_FV3 = 0x1000,
+        OBJECT_TYPE_FLAT_JOINT_FINGER_FV4 = 0x2000,
+        OBJECT_TYPE_ROLLED_TIP = 0x4000
+    }
+
+    /// <summary>Post-processing diagnostic bits, the ones the dialog shows.</summary>
+    public static class ActJointAnalysisDiagnosticDefines
+    {
+        public const uint ACTDIAG_INCLINATED = 0x1;
+        public const uint ACTDIAG_PATTERN_TOO_SMALL = 0x2;
+        public const uint ACTDIAG_NO_PATTERN = 0x4;
+        public const uint ACTDIAG_TOO_MANY_DIGITS = 0x8;
+    }
+
+    /// <summary>Preloaded LCD stop-screen messages.</summary>
+    public enum LCD_MESSAGE_NAMES : byte
+    {
+        GBMSAPI_NET_LCD_MSG_SEQUENCE_CHECK_NOT_PASSED = 31
+    }
+
+    public enum GBMSAPI_NET_UNAVAILABILITY_REASON_CODE
+    {
+        GBMSAPI_NET_UnavailabilityReasonCode_AmputatedOrBandaged = 1
+    }
+}
+
+namespace GBMSAPI_NET.GBMSAPI_NET_Events
+{
+    /// <summary>The acquisition callback of GBMSAPI_NET_StartAcquisition2.</summary>
+    public delegate int GBMSAPI_NET_AcquisitionEventsManagerCallback(uint EventCode, int GetFrameErrorCode, uint EventInfo, byte[] FramePtr,
+        int FrameSizeX, int FrameSizeY, double CurrentFrameRate, double NominalFrameRate, uint GB_Diagnostic, System.IntPtr UserDefinedParameters);
 }
