@@ -16,8 +16,6 @@ namespace MELVENIX
 {
     partial class AcquisitionForm : Form
     {
-        public delegate int AcquisitionEvent(uint EventCode, int GetFrameErrorCode, uint EventInfo, byte[] FramePtr, int FrameSizeX, int FrameSizeY, double CurrentFrameRate, double NominalFrameRate, uint GB_Diagnostic, IntPtr UserDefinedParameters);
-
         private class ClipRect
         {
             public bool Visible;
@@ -83,16 +81,6 @@ namespace MELVENIX
             public const string RightFingerPhalanges = "98";
             public const string LeftFingerPhalanges = "99";
         }
-
-        private enum SizeOperations
-        {
-            None = 0,
-            Right = 1,
-            Left = 2,
-            Top = 3,
-            Bottom = 4,
-            Move = 5
-        };
 
         private enum SizeOptions
         {
@@ -851,8 +839,7 @@ namespace MELVENIX
             IntPtr ptrImage = Marshal.AllocHGlobal(SizeX * SizeY);
             Marshal.Copy(ImgBuff, 0, ptrImage, SizeX * SizeY);
 
-            // Casting the pointer to int can cut off an address above 32 bits in a 64-bit process.
-            int temp = (int)ptrImage;
+            long temp = ptrImage.ToInt64();
 
             for (y = 0; y < SizeY; y++)
             {

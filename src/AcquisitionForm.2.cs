@@ -15,7 +15,7 @@ namespace MELVENIX
 		{
 			// A warning appears only when the no-full-res preview was requested and the device
 			// lacks it. If it was never requested, nothing is listed.
-			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PREVIEW_NO_FULL_RES))
+			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview))
 			{
 				// GBMS_SCAN_OPTION_NO_FULL_RES_PREVIEW
 				if(!BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_NO_FULL_RES_PREVIEW))
@@ -29,7 +29,7 @@ namespace MELVENIX
 			if(!BRATETIA.IsRolled(ScannedObject.ScannedObjectID))
 			{
 				// Autocapture-Scan
-				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_AUTOCAPTURE))
+				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Autocapture))
 				{
 					// GBMS_SCAN_OPTION_AUTOCAPTURE
 					if(BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_AUTOCAPTURE))
@@ -58,7 +58,7 @@ namespace MELVENIX
 				{	
 					listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_No_Roll_Preview"), "Info.bmp");
 				}
-				else if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_ROLL_OPT_NO_PVIEW))
+				else if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RollPreviewManualStop))
 				{
 					// GBMS_SCAN_OPTION_ROLL_SIDE_DETECTION_ENABLED
 					if(BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_ROLL_SIDE_DETECTION_ENABLED))
@@ -73,7 +73,7 @@ namespace MELVENIX
 				else
 				{
 					// Preview on
-					if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_ROLL_PVIEW_CENTER))
+					if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RollPreviewType))
 					{
 						listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Roll_Preview_Center"), "Info.bmp");
 					}
@@ -85,7 +85,7 @@ namespace MELVENIX
 			}
 
 			// High-speed preview
-			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_HIGH_SPEED_PREVIEW))
+			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.HighSpeedPreview))
 			{
 				// GBMS_SCAN_OPTION_FAST_EVAL
 				if(!BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_FAST_EVAL))
@@ -100,7 +100,7 @@ namespace MELVENIX
 			{
 				// Blocking autocapture is only meaningful for non-rolled objects, so rolled
 				// captures never get this warning.
-				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_BLOCK_AUTOCAPTURE))
+				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.BlockAutocapture))
 				{
 					if(!MSGUIRef.BlockAutocaptureSupported)
 					{
@@ -113,7 +113,7 @@ namespace MELVENIX
 			// Segmentation options
 			if(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) || BRATETIA.IsJoint(ScannedObject.ScannedObjectID) || BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID))
 			{
-				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_SEGM))
+				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
 				{
 					listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Segmentation_On"), "Info.bmp");
 				}
@@ -125,7 +125,7 @@ namespace MELVENIX
 			}
 
 			// Sequence check
-			if(BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.BioSessionOpt.GBMS_SESSION_CHECK_SEQUENCE))
+			if(BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.SequenceCheck))
 			{
 				listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_ON"), "Info.bmp");
 			}
@@ -134,19 +134,19 @@ namespace MELVENIX
 				listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_OFF"), "Info.bmp");
 			}
 
-			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_AUTO_CLEAR_OUTSIDE_ROLL))
+			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AutoClearOutsideRoll))
 			{
 				listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Auto_Clear_Outside_Roll_Active"), "Info.bmp");
 			}
 
 			// A warning appears only when the session asks for dry finger enhancement and the
 			// device reports no support for it.
-			if(!MSGUIRef.DryFingerImageEnhancementSupported && BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.BioSessionOpt.GBMS_SESSION_ENABLE_DRY_FINGER_IMAGE_ENHANCEMENT))
+			if(!MSGUIRef.DryFingerImageEnhancementSupported && BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.DryFingerImageEnhancement))
 			{
 				listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_No_Dry_Finger_Image_Enhancement"), "Warning.bmp");
 			}
 
-			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_ADAPT_ROLL_AREA_POSITION))
+			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AdaptRollAreaPosition))
 			{
 				if(BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_ADAPT_ROLL_AREA_POSITION))
 				{
@@ -181,7 +181,7 @@ namespace MELVENIX
 			MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("Acquisition error", GetFrameErrorCode), GetFrameErrorCode);
 			// OnValidFrameAcquired and OnAcquisitionEnd bail out once ScanResult is no longer
 			// SCAN_ONGOING_OK, so this assignment stops later frame and end handling.
-			ScanResult = BRATETIA.GBMS_GUI_ERROR;
+			ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
 			return 0;
 		}
 
@@ -210,7 +210,7 @@ namespace MELVENIX
 			{
 				
 				MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_SetClippingRegionSize", Res), Res);
-				ScanResult = BRATETIA.GBMS_GUI_ERROR;
+				ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
 				Acquiring = false;
 				return 0;
 			}
@@ -218,8 +218,8 @@ namespace MELVENIX
 			// Optional callback
 			if(MSGUIRef.AfterStartCallbackRef != null && !MSGUIRef.AfterStartCallbackRef(MSGUIRef.AfterStartCallbackParam))
 			{
-				MSGUIRef.SetError(MSGUIRef.GetLocalizedString("Msg_AfterStartCallback_Failed"), BRATETIA.GBMS_GUI_ERR_AFTER_START_CALLBACK_FAILED);
-				ScanResult = BRATETIA.GBMS_GUI_ERROR;
+				MSGUIRef.SetError(MSGUIRef.GetLocalizedString("Msg_AfterStartCallback_Failed"), BRATETIA.ErrorCodes.BRATETIA_ERR_AfterStartCallback_Failed);
+				ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
 				Acquiring = false;
 				return 0;
 			}
@@ -240,7 +240,7 @@ namespace MELVENIX
 				Application.DoEvents();
 			}
 
-			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && !BRATETIA.CheckMask(ScanOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_BEEP_AT_PRE_ACQ_PHASE_END))
+			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && !BRATETIA.CheckMask(ScanOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.SoundOnRollPreviewEnd))
 			{
 				if(SoundPresent)
 				{
@@ -364,7 +364,7 @@ namespace MELVENIX
 
 			// GBMS_OPT_AUTOCAPTURE does no longer refer to auto-capture but to autoscan, so it can be used also for manual scan
 			if(!BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(ScanOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_AUTOCAPTURE) &&
-						BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_BLOCK_AUTOCAPTURE) && MSGUIRef.BlockAutocaptureSupported && !AcquisitionEnd)
+						BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.BlockAutocapture) && MSGUIRef.BlockAutocaptureSupported && !AcquisitionEnd)
 			{
 				// The raw GB_Diagnostic is tested here, not the masked LastDiagnostic, so ignored
 				// bits can still block. Contrast holds the value read on the previous frame,
@@ -408,7 +408,7 @@ namespace MELVENIX
 			
 			// Stripe location for roll
 			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && MSGUIRef.RollStripeSupported &&
-					BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_SHOW_STRIPE_LOCATION) && ScanArea != BRATETIA.ScanAreaValues.GBMS_SCAN_AREA_CORNER && !PreviewPhase)
+					BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.EnableRollStripeFeedback) && ScanArea != BRATETIA.ScanAreaValues.GBMS_SCAN_AREA_CORNER && !PreviewPhase)
 			{
 				int RectCoordX, CurrStripeCoord;
 				GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ValidFrameAcquiredRoutines.GBMSAPI_NET_ROLL_GetCurrentStripeCoord(out RectCoordX, out CurrStripeCoord);
@@ -416,8 +416,8 @@ namespace MELVENIX
 			}
 		
 			// Live segmentation
-			if(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) && !AcquisitionEnd && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_SEGM) 
-				&& BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_LIVE_SEGM) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_USE_COMPLETENESS_DIAG))
+			if(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) && !AcquisitionEnd && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) 
+				&& BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview))
 			{
 				// Zero contrast means nothing is on the platen. Segments, post-process
 				// diagnostics, LEDs and the live segmentation timer are all reset, so the timeout
@@ -445,7 +445,7 @@ namespace MELVENIX
 
 						bool SegmResult = LiveSegmentation();
 
-						if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_AUTOCAPTURE) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_BLOCK_AUTOCAPTURE) && MSGUIRef.BlockAutocaptureSupported)
+						if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Autocapture) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.BlockAutocapture) && MSGUIRef.BlockAutocaptureSupported)
 						{
 							if(!SegmResult)
 							{
@@ -487,8 +487,8 @@ namespace MELVENIX
 				// With live slap segmentation active, the LEDs are left alone here, because the
 				// live segmentation path drives the indicators itself (line 378 switches them
 				// off).
-				if(!(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_SEGM) 
-								&& BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_LIVE_SEGM) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_USE_COMPLETENESS_DIAG)))
+				if(!(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) 
+								&& BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview)))
 				{
 					if(MSGUIRef.CfgData.BlockAutocaptureLedColorFeedback)
 					{
@@ -510,8 +510,8 @@ namespace MELVENIX
 			GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ValidFrameAcquiredRoutines.GBMSAPI_NET_SetAutoCaptureBlocking(false);
 			if(LedPresent)
 			{
-				if(!(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_SEGM) 
-								&& BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_LIVE_SEGM) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_USE_COMPLETENESS_DIAG)))
+				if(!(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) 
+								&& BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview)))
 				{
 					if(MSGUIRef.CfgData.BlockAutocaptureLedColorFeedback)
 					{
@@ -617,7 +617,7 @@ namespace MELVENIX
 			// Finalization
 			if(!BRATETIA.IsRolled(ScannedObject.ScannedObjectID))
 			{
-				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_BEEP_AT_END_OF_ACQ))
+				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Sound))
 				{
 					if(SoundPresent)
 					{
@@ -668,7 +668,7 @@ namespace MELVENIX
 			// Slaps, upper palm
 			if(BRATETIA.IsSlap(ScannedObject.ScannedObjectID) || BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID))
 			{
-				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_SEGM))
+				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
 				{
 					if(CheckUnavailableFingers())
 					{
@@ -688,9 +688,9 @@ namespace MELVENIX
 					}
 				}
 			}
-			else if(MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.GBMS_GUI_QUALITY_ALGORITHM_DISPLAY_TIME_CALC || BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_IMAGE_ENH) ||
+			else if(MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.QualityAlgorithms.GBAlgorithm || BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RemoveHaloLatent) ||
 				BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_PERSP_DISTORTION_CORR) || BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PROCESS_IMAGE) || 
-				BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PROCESS_UPPER_IMAGE) || BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PERFORM_NIST))
+				BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_PROCESS_UPPER_IMAGE) || BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AutoClearOutsideRoll))
 			{
 				DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Processing"), false);
 				Application.DoEvents();
@@ -708,7 +708,7 @@ namespace MELVENIX
 			DisplayMessage("", false);
 			if(LCDPresent) GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(21, 0);
 			Application.DoEvents();
-			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_BEEP_AT_END_OF_ACQ))
+			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Sound))
 			{
 				if(SoundPresent)
 				{
@@ -727,7 +727,7 @@ namespace MELVENIX
 			// CheckResult runs even without autoaccept, and Repeat is enabled beforehand in every
 			// case.
 			bool Accepted = CheckResult();
-			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.CaptureOpt.GBMS_OPT_AUTOACCEPT))
+			if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Autoaccept))
 			{
 				if(Accepted)
 				{

@@ -590,7 +590,7 @@ namespace MELVENIX
                 {
                     if ((SegmData[i].FingerID != "34") && (SegmData[i].FingerID != "31") && (SegmData[i].FingerID != "99") && (SegmData[i].FingerID != "98"))
                     {
-                        Options = SizeOptions.AllowFlip | SizeOptions.AllowMove;
+                        Options = SizeOptions.AllowResize | SizeOptions.AllowMove;
                         if ((SegmData[i].BoundingBox.Visible == true) && (CheckMousePosition(SenderControl, e.X, e.Y, SegmData[i].BoundingBox.ViewRect, Options)))
                         {
                             CurrRect = SegmData[i].BoundingBox;

@@ -299,13 +299,13 @@ namespace MELVENIX
                         // Segment images arrive at the maximum segment size. A smaller configured
                         // size is cut from the top, centred horizontally. For example, MaxWidth
                         // 800 and ImageSizeX 500 give X = 400 - 250 = 150.
-                        if (MSGUIRef.SegmCfgData[row].ImageSizeX < MaxWidth || MSGUIRef.SegmCfgData[row].ImageSizeY < MaxHeight)
+                        if (MSGUIRef.SegmCfgData[Index].ImageSizeX < MaxWidth || MSGUIRef.SegmCfgData[Index].ImageSizeY < MaxHeight)
                         {
                             Rectangle CropRect = new Rectangle();
                             CropRect.Y = 0;
-                            CropRect.X = (int)MaxWidth / 2 - (int)MSGUIRef.SegmCfgData[row].ImageSizeX / 2;
-                            CropRect.Width = (int)MSGUIRef.SegmCfgData[row].ImageSizeX;
-                            CropRect.Height = (int)MSGUIRef.SegmCfgData[row].ImageSizeY;
+                            CropRect.X = (int)MaxWidth / 2 - (int)MSGUIRef.SegmCfgData[Index].ImageSizeX / 2;
+                            CropRect.Width = (int)MSGUIRef.SegmCfgData[Index].ImageSizeX;
+                            CropRect.Height = (int)MSGUIRef.SegmCfgData[Index].ImageSizeY;
 
                             SegmData[Index].bmpImage = SegmData[Index].bmpImage.Clone(CropRect, PixelFormat.Format8bppIndexed);
                         }

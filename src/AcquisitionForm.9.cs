@@ -656,9 +656,7 @@ namespace MELVENIX
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
                 0x00000200))
             {
-                // The item is built with mask 0x00000100 although this block tests bit 0x00000200.
-                // Add and Remove act on that item as built.
-                Item = new DiagnosticItem(0x00000100,
+                Item = new DiagnosticItem(0x00000200,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Missing_Interdigital"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Missing_Interdigital"));
                 if (BRATETIA.CheckMask(PostProcessDiag, 0x00000200))

@@ -809,5 +809,68 @@ namespace MELVENIX
         }
 
         #endregion
+
+        private System.ComponentModel.IContainer components;
+        private System.Windows.Forms.Panel panImageSpace;
+        private System.Windows.Forms.Panel panImage;
+        private System.Windows.Forms.Label lblStartMessage;
+        private System.Windows.Forms.PictureBox pboxImage;
+        private System.Windows.Forms.Panel panInfo;
+        private System.Windows.Forms.GroupBox grpScanningOptions;
+        private System.Windows.Forms.Panel panRotate180;
+        private System.Windows.Forms.CheckBox chkRotate180;
+        private System.Windows.Forms.CheckBox chkDryFingerImageEnhancement;
+        private System.Windows.Forms.Button btnBack;
+        private System.Windows.Forms.ImageList imgLstButtonIcons;
+        private System.Windows.Forms.CheckBox chkAdvancedView;
+        private System.Windows.Forms.GroupBox grpEvaluation;
+        private System.Windows.Forms.Panel panDryWet;
+        private System.Windows.Forms.Label lblDryWet;
+        private System.Windows.Forms.ImageList imageListDryWetWarning;
+        private System.Windows.Forms.Panel panArtefacts;
+        private MELVENIX.Legend.ThresholdsLegend thresholdsLegendArtefacts;
+        private System.Windows.Forms.Label lblArtefacsSize;
+        private System.Windows.Forms.Label lblArtefacs;
+        private System.Windows.Forms.Panel panContrast;
+        private MELVENIX.NFIQExplorer.ThresholdProgressBar thresholdProgressBarContrast;
+        private System.Windows.Forms.Label lblContrast;
+        private System.Windows.Forms.Panel panIAFISQuality;
+        private MELVENIX.Legend.ThresholdsLegend thresholdsLegendQuality;
+        private System.Windows.Forms.Label lblIAFISQualityValue;
+        private System.Windows.Forms.Label lblIAFISQuality;
+        private System.Windows.Forms.Panel panScanningCompleteness;
+        private MELVENIX.NFIQExplorer.ThresholdProgressBar thresholdProgressBarCompleteness;
+        private System.Windows.Forms.Label lblScanningCompleteness;
+        private System.Windows.Forms.ListView listViewMessages;
+        private System.Windows.Forms.ColumnHeader columnHeader1;
+        private System.Windows.Forms.ImageList imageListMessages;
+        private System.Windows.Forms.GroupBox grpScanningInfo;
+        private System.Windows.Forms.Label lblFrameRate;
+        private System.Windows.Forms.Label lblCurrentNominalFrameRate;
+        private System.Windows.Forms.Button btnSkip;
+        private System.Windows.Forms.GroupBox grpScannedObject;
+        private System.Windows.Forms.Label lblScannedObject;
+        private System.Windows.Forms.PictureBox pboxScannedObject;
+        private System.Windows.Forms.GroupBox grpPersonID;
+        private System.Windows.Forms.Label lblPersonID;
+        private System.Windows.Forms.Button btnAccept;
+        private System.Windows.Forms.Button btnStop;
+        private System.Windows.Forms.Button btnBreak;
+        private System.Windows.Forms.Button btnRepeat;
+        private System.Windows.Forms.Panel panBottom;
+        private System.Windows.Forms.GroupBox grpDiagnostic;
+        private System.Windows.Forms.Button btnHelpDiag;
+        private System.Windows.Forms.ListBox lstDiag;
+        private System.Windows.Forms.ImageList imgLstSegmentIcons;
+        private System.Windows.Forms.ContextMenu popFindSegmMenu;
+        private System.Windows.Forms.ContextMenu popEditSegmMenu;
+        private System.Windows.Forms.MenuItem mnuRemoveSegm;
+        private System.Windows.Forms.MenuItem mnuViewSegm;
+        private System.Windows.Forms.MenuItem mnuClearOutside;
+        private System.Windows.Forms.ImageList imgLstHands;
+        private System.Windows.Forms.Panel panTop;
+        private System.Windows.Forms.Label lblMessage;
+        private System.Windows.Forms.ToolTip toolTipButtons;
+        private System.Windows.Forms.Timer ListenerTimer;
     }
 }

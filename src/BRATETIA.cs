@@ -128,6 +128,87 @@ namespace MELVENIX
             public const Int32 RollAreaGA = 0x00000002;
         }
 
+        // Values the acquisition dialog reads that have no public name above.
+        internal const Int32 GBMS_GUI_SCAN_ONGOING_OK = -1;
+
+        internal class CaptureOpt
+        {
+            public const UInt32 GBMS_OPT_HIDE_THRESHOLDS_BAR = 0x00000000;
+            public const UInt32 GBMS_OPT_PERFORM_PERSP_DISTORTION_CORR = 0x00000000;
+            public const UInt32 GBMS_OPT_PROCESS_IMAGE = AcquisitionOption.Segmentation | AcquisitionOption.DetectInvalidPattern |
+                                                         AcquisitionOption.DetectIncompletePattern | AcquisitionOption.DetectInclination;
+            public const UInt32 GBMS_OPT_PROCESS_UPPER_IMAGE = AcquisitionOption.PalmPrintQualityCalculation | AcquisitionOption.DeletePalmFingerSegments;
+        }
+
+        internal class ScanOptionsList
+        {
+            public const UInt32 GBMS_SCAN_OPTION_AUTOCAPTURE = 0x00000001;
+            public const UInt32 GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION = 0x00000002;
+            public const UInt32 GBMS_SCAN_OPTION_ROLL_SIDE_DETECTION_ENABLED = 0x00000004;
+            public const UInt32 GBMS_SCAN_OPTION_NO_FULL_RES_PREVIEW = 0x00000010;
+            public const UInt32 GBMS_SCAN_OPTION_FAST_EVAL = 0x00000040;
+            public const UInt32 GBMS_SCAN_OPTION_ADAPT_ROLL_AREA_POSITION = 0x00000080;
+        }
+
+        internal class ScanAreaValues
+        {
+            public const UInt32 GBMS_SCAN_AREA_CORNER = 0x00000004;
+        }
+
+        internal class EventInformationMask
+        {
+            public const UInt32 GBMS_EVENT_FIRST_VALID_SCANNING_FRAME = 0x00000001;
+            public const UInt32 GBMS_EVENT_FULL_RES_PREVIEW_INFO = 0x00000004;
+        }
+
+        internal class RollInfoMask
+        {
+            public const UInt32 GB_WARNING_RO_POSSIBLE_ROLL_LEFT_CHANGE = 0x00000200;
+            public const UInt32 GB_WARNING_RO_POSSIBLE_ROLL_RIGHT_CHANGE = 0x00000400;
+            public const UInt32 GB_WARNING_RO_POSSIBLE_ROLL_START_CHANGE = 0x00000800;
+            public const UInt32 GB_WARNING_RO_POSSIBLE_ROLL_END_CHANGE = 0x00001000;
+        }
+
+        internal class VerificationDiagnosticMask
+        {
+            public const UInt32 GB_DIAG_TOO_DRY = 0x01000000;
+            public const UInt32 GB_DIAG_TOO_LIGHT = 0x04000000;
+        }
+
+        internal class FingerIndicatorValues
+        {
+            public const Int32 SET_GBMS_GUI_FINGER_INDICATOR_OFF = 0;
+            public const Int32 SET_GBMS_GUI_FINGER_INDICATOR_GREEN_ON = 1;
+            public const Int32 SET_GBMS_GUI_FINGER_INDICATOR_ORANGE_ON = 2;
+        }
+
+        internal class LedSignal
+        {
+            public const Int32 GBVUI_LED_SIGNAL_INACTIVE = 0;
+            public const Int32 GBVUI_LED_SIGNAL_ACTIVE = 1;
+        }
+
+        internal const UInt32 FingerIndicatorRightThumb = 0x00000001;
+        internal const UInt32 FingerIndicatorRightIndex = 0x00000002;
+        internal const UInt32 FingerIndicatorRightMiddle = 0x00000004;
+        internal const UInt32 FingerIndicatorRightRing = 0x00000008;
+        internal const UInt32 FingerIndicatorRightLittle = 0x00000010;
+        internal const UInt32 FingerIndicatorLeftThumb = 0x00000020;
+        internal const UInt32 FingerIndicatorLeftIndex = 0x00000040;
+        internal const UInt32 FingerIndicatorLeftMiddle = 0x00000080;
+        internal const UInt32 FingerIndicatorLeftRing = 0x00000100;
+        internal const UInt32 FingerIndicatorLeftLittle = 0x00000200;
+
+        internal enum ScannedObjectID : uint
+        {
+            idRightThumb = 1, idRightIndexFinger = 2, idRightMiddleFinger = 3, idRightRingFinger = 4, idRightLittleFinger = 5,
+            idLeftThumb = 6, idLeftIndexFinger = 7, idLeftMiddleFinger = 8, idLeftRingFinger = 9, idLeftLittleFinger = 10,
+            idTenPrintsRThumb = 11, idTenPrintsRIndexFinger = 12, idTenPrintsRMiddleFinger = 13, idTenPrintsRRingFinger = 14, idTenPrintsRLittleFinger = 15,
+            idTenPrintsLThumb = 16, idTenPrintsLIndexFinger = 17, idTenPrintsLMiddleFinger = 18, idTenPrintsLRingFinger = 19, idTenPrintsLLittleFinger = 20,
+            idTwoThumbs = 21, idTenPrintsLFour = 22, idTenPrintsRFour = 23, idLeftIndexMiddle = 24, idRightIndexMiddle = 25,
+            idTenPrintsLFinger = 26, idTenPrintsRFinger = 27, idBothIndexes = 33
+        }
+
         #endregion
 
         #region Internal data
@@ -1939,7 +2020,7 @@ namespace MELVENIX
                     // Rows are read from the raw buffer Width bytes apart and written Stride bytes
                     // apart in the bitmap.
                     Int32 ImgPos = 0;
-                    Int32 BmpPos = (Int32)bmpupt.Scan0;
+                    Int64 BmpPos = bmpupt.Scan0.ToInt64();
                     for (Int32 i = 0; i < bmpImage.Height; i++)
                     {
                         System.Runtime.InteropServices.Marshal.Copy(RawImage, ImgPos, (IntPtr)BmpPos, bmpImage.Width);
@@ -1988,7 +2069,7 @@ namespace MELVENIX
             else
             {
                 Int32 ImgPos = 0;
-                Int32 BmpPos = (Int32)bmpupt.Scan0;
+                Int64 BmpPos = bmpupt.Scan0.ToInt64();
                 for (Int32 i = 0; i < bmpImage.Height; i++)
                 {
                     System.Runtime.InteropServices.Marshal.Copy((IntPtr)BmpPos, RawImage, ImgPos, bmpImage.Width);
