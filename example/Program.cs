@@ -28,7 +28,9 @@ namespace MELVENIX.Example
                 Fail(Api, "Acquire");
             else if (Result == BRATETIA.ReturnCodes.Ret_Success && BRATETIA.IsSlap(ObjectID))
             {
-                for (Int32 Index = 0; Index < 4; Index++)
+                // Four-finger slaps have four segments, the other slaps two.
+                Int32 Segments = (ObjectID == 22 || ObjectID == 23) ? 4 : 2;
+                for (Int32 Index = 0; Index < Segments; Index++)
                 {
                     Boolean Available;
                     Int32 Left, Top, Right, Bottom, Reason, Quality, SegmSizeX, SegmSizeY, SegmDpi;

@@ -36,7 +36,7 @@ namespace MELVENIX.Tests
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
                 Queue.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
-                if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("UI step hung");
+                if (!done.Wait(TimeSpan.FromSeconds(60))) { System.Diagnostics.Process.Start("import", "-window root /tmp/hang.png").WaitForExit(); throw new TimeoutException("UI step hung after " + Host.Progress); }
             }
             if (error != null) throw new Exception(error.Message, error);
         }
@@ -51,6 +51,7 @@ namespace MELVENIX.Tests
         public BRATETIA Api = new BRATETIA();
         public Byte[] Image = new Byte[3200 * 3000];
         public Int32 SizeX, SizeY, Dpi;
+        public static string Progress = "";
         private readonly List<KeyValuePair<Func<bool>, Action>> Steps = new List<KeyValuePair<Func<bool>, Action>>();
 
         public Host(UInt32 SessionOptions = 0, Int32 Mode = BRATETIA.AcquisitionModes.MultipleAcquisition, bool Open = true)
@@ -128,14 +129,12 @@ namespace MELVENIX.Tests
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 40 })
             {
                 int next = 0;
-                bool busy = false;
                 timer.Tick += (s, e) =>
                 {
-                    if (busy || next >= Steps.Count || !Steps[next].Key()) return;
-                    busy = true;
-                    Action step = Steps[next++].Value;
-                    step();
-                    busy = false;
+                    if (next >= Steps.Count || !Steps[next].Key()) return;
+                    Progress = "step " + next + " of object " + ObjectID;
+                    // Posted, so that a modal dialog the step opens does not stop the script.
+                    Dialog.BeginInvoke(Steps[next++].Value);
                 };
                 timer.Start();
                 Int32 result = Api.Acquire(ObjectID, Options, Image, out SizeX, out SizeY, out Dpi);

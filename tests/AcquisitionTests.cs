@@ -1,0 +1,88 @@
+using System;
+using System.Drawing;
+using GBMSAPI_NET;
+using Xunit;
+
+namespace MELVENIX.Tests
+{
+    public class AcquisitionTests
+    {
+        private const UInt32 Auto = BRATETIA.AcquisitionOption.Autocapture | BRATETIA.AcquisitionOption.Autoaccept;
+
+        private static Rectangle Segment(BRATETIA Api, Int32 Index, out Boolean Available, out Int32 Reason, out Int32 Quality, out Size ImageSize)
+        {
+            Int32 l, t, r, b, sx, sy, dpi;
+            Assert.Equal(0, Api.GetSegmentationResult(Index, BRATETIA.QualityAlgorithms.NFIQAlgorithm, out Available, out l, out t, out r, out b,
+                                                      out Reason, out Quality, new Byte[1000 * 1000], out sx, out sy, out dpi));
+            ImageSize = new Size(sx, sy);
+            return Rectangle.FromLTRB(l, t, r, b);
+        }
+
+        [Fact]
+        public void ImageSizeIsClampedToTheDeviceAndCutsTheImage()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    Assert.Equal(0, host.Api.SetImageSize(2, 300, 400));
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetImageSize(23, 5000, 1000));
+                    Assert.Equal(BRATETIA.ErrorCodes.BRATETIA_ERR_Invalid_Parameter, host.Api.GetErrorCode());
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetContrastThresholds(2, 200, 100));
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetQualityThresholds(2, 1, 6));
+                    Assert.Equal(0, host.Api.SetQualityAlgorithm(BRATETIA.QualityAlgorithms.GBAlgorithm));
+                    Assert.Equal(0, host.Api.SetQualityThresholds(2, 1, 60));
+
+                    host.Scan(Host.Fingers(60));
+                    Assert.Equal(0, host.Acquire(2, Auto));
+                    Assert.Equal(new Size(300, 400), new Size(host.SizeX, host.SizeY));
+                    host.Scan(Host.Fingers(60, 60, 60, 50));
+                    Assert.Equal(0, host.Acquire(23, Auto | BRATETIA.AcquisitionOption.Segmentation));
+                    Assert.Equal(new Size(1600, 1000), new Size(host.SizeX, host.SizeY));
+                }
+            });
+        }
+
+        [Fact]
+        public void RolledFingerIsRolledAcrossAndAccepted()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    host.Scan(Host.Fingers(60));
+                    Assert.Equal(0, host.Acquire(12, BRATETIA.AcquisitionOption.Autoaccept));
+                    Assert.Equal(new Size(800, 750), new Size(host.SizeX, host.SizeY));
+                    Int32 quality;
+                    Assert.Equal(0, host.Api.GetIAFISQuality(12, BRATETIA.QualityAlgorithms.NFIQAlgorithm, out quality));
+                    Assert.InRange(quality, 1, 5);
+                }
+            });
+        }
+
+        [Fact]
+        public void SlapIsSegmentedIntoFingers()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    host.Scan(Host.Fingers(60, 65, 60, 45));
+                    Assert.Equal(0, host.Acquire(23, Auto | BRATETIA.AcquisitionOption.Segmentation));
+                    Rectangle previous = Rectangle.Empty;
+                    for (Int32 i = 0; i < 4; i++)
+                    {
+                        Boolean available; Int32 reason, quality; Size size;
+                        Rectangle box = Segment(host.Api, i, out available, out reason, out quality, out size);
+                        Assert.True(available);
+                        Assert.InRange(quality, 1, 5);
+                        Assert.Equal(new Size(500, 500), size);
+                        // Index to little, left to right on a right hand.
+                        Assert.True(box.Left > previous.Right);
+                        previous = box;
+                    }
+                }
+            });
+        }
+    }
+}
