@@ -131,13 +131,14 @@ namespace ScannerStandIns
         }
 
         /// <summary>
-        /// 0..100 from the ridge contrast and from how evenly ridges and valleys share the box.
+        /// 0..100 from how evenly ridges and valleys share the box, lowered when the ridge
+        /// contrast is under half the gray range.
         /// </summary>
         public static int Quality(byte[] img, int w, int h, Rectangle box)
         {
             ImageStats s = Analyze(img, w, h, box);
             if (s.Empty || box.Width <= 0 || box.Height <= 0) return 0;
-            return Math.Min(100, Math.Max(0, s.Contrast * 100 / 255 * Validity(img, w, h, box) / 100));
+            return Validity(img, w, h, box) * Math.Min(128, (int)s.Contrast) / 128;
         }
 
         /// <summary>100 when half the object's box is ridge; a solid blob or a trace gives less.</summary>

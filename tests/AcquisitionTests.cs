@@ -84,5 +84,58 @@ namespace MELVENIX.Tests
                 }
             });
         }
+            [Fact]
+        public void DeclaredUnavailableFingerIsLeftOutAndTheOthersKeepTheirSizes()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    Assert.Equal(0, host.Api.SetSegmentUnavailabilityReason(23, 1, BRATETIA.UnavailabilityReason.Amputated));
+                    Assert.Equal(0, host.Api.SetSegmentImageSize(23, 3, 300, 300));
+                    host.Scan(Host.Fingers(60, 0, 60, 45));
+                    Assert.Equal(0, host.Acquire(23, Auto | BRATETIA.AcquisitionOption.Segmentation));
+                    Boolean available; Int32 reason, quality; Size size;
+                    Segment(host.Api, 1, out available, out reason, out quality, out size);
+                    Assert.False(available);
+                    Assert.Equal(BRATETIA.UnavailabilityReason.Amputated, reason);
+                    Segment(host.Api, 2, out available, out reason, out quality, out size);
+                    Assert.Equal(new Size(500, 500), size);
+                    Segment(host.Api, 3, out available, out reason, out quality, out size);
+                    Assert.True(available);
+                    Assert.Equal(new Size(300, 300), size);
+                }
+            });
+        }
+
+        [Fact]
+        public void LiveSegmentationReleasesAutocaptureOnlyForACompleteSlap()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    UInt32 live = Auto | BRATETIA.AcquisitionOption.LiveSegmentsEval;
+                    host.Scan(Host.Fingers(60, 65, 60, 45));
+                    Assert.Equal(0, host.Acquire(23, live));
+                    Boolean available; Int32 reason, quality; Size size;
+                    Segment(host.Api, 0, out available, out reason, out quality, out size);
+                    Assert.True(available);
+
+                    // Quality the live segments cannot reach: autocapture stays blocked until the
+                    // timeout frees it, and the result is then left to the operator.
+                    Assert.Equal(0, host.Api.SetLiveSegmEvalTimeout(1));
+                    for (Int32 i = 0; i < 4; i++) Assert.Equal(0, host.Api.SetSegmentQualityThresholds(23, i, 1, 1));
+                    bool timedOut = false;
+                    host.When(() => Host.Enabled("btnRepeat"), () =>
+                    {
+                        timedOut = Host.Find<System.Windows.Forms.ListView>("listViewMessages").FindItemWithText("Live segment evaluation timed out") != null;
+                        Host.Find<System.Windows.Forms.Button>("btnSkip").PerformClick();
+                    }).When(() => Host.Modal() != null, () => Host.Answer(System.Windows.Forms.DialogResult.OK));
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_SkipImage, host.Acquire(23, live));
+                    Assert.True(timedOut);
+                }
+            });
+        }
     }
 }

@@ -24,6 +24,8 @@ namespace MELVENIX.Tests
 
         static Ui()
         {
+            // A failing step throws out of Acquire instead of opening the exception dialog.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
             Thread thread = new Thread(() => { foreach (Action a in Queue.GetConsumingEnumerable()) a(); });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
