@@ -428,7 +428,7 @@ namespace MELVENIX
 
                 // SequenceCheckResult is only ever cleared here and is never set to true by this
                 // method.
-                if (SequenceCheckDisabled && SeqCheckMatch < CntInc - 1)
+                if (SequenceCheckDisabled && SeqCheckMatch < OutputData.Segment_List.Count - 1)
                     SequenceCheckResult = false;
 
                 return (true);

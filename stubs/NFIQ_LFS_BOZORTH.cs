@@ -18,13 +18,16 @@ namespace LFS_NET_WRAPPER
     {
         /// <summary>
         /// Places where the ridge count along a short vertical line changes against the line 8
-        /// pixels to its right: ridges that end (type 0) or split (type 1).
+        /// pixels to its right: ridges that end (type 0) or split (type 1). The grid starts at
+        /// the object's corner, so the same finger gives the same list wherever it lies.
         /// </summary>
         public static List<NW_LFS_MINUTIA> Extract(byte[] img, int w, int h)
         {
             List<NW_LFS_MINUTIA> list = new List<NW_LFS_MINUTIA>();
-            for (int y = 0; y + 16 <= h; y += 16)
-                for (int x = 0; x + 8 < w; x += 16)
+            ImageStats s = Imaging.Analyze(img, w, h);
+            if (s.Empty) return list;
+            for (int y = s.Top; y + 16 <= h; y += 8)
+                for (int x = s.Left; x + 8 < w; x += 16)
                 {
                     int a = Crossings(img, w, x, y), b = Crossings(img, w, x + 8, y);
                     if (a != b) list.Add(new NW_LFS_MINUTIA { X = x + 4, Y = y + 8, Type = b > a ? 1 : 0 });
@@ -91,8 +94,9 @@ namespace BOZORTH_NET_WRAPPER
         }
 
         /// <summary>
-        /// Probe minutiae (at most MaxMinutiae) with a gallery minutia of the same type within 8
-        /// pixels, both lists taken relative to their centroids; 0 when a list is missing.
+        /// Probe minutiae (at most MaxMinutiae) paired one to one with a gallery minutia of the
+        /// same type within 2 pixels, both lists taken relative to their centroids; 0 when a list
+        /// is missing.
         /// </summary>
         public int NW_boz_direct_call(int MaxMinutiae)
         {
@@ -102,11 +106,12 @@ namespace BOZORTH_NET_WRAPPER
             foreach (NW_LFS_MINUTIA m in Gallery) { gx += m.X; gy += m.Y; }
             px /= Probe.Count; py /= Probe.Count; gx /= Gallery.Count; gy /= Gallery.Count;
             int score = 0;
+            List<NW_LFS_MINUTIA> unpaired = new List<NW_LFS_MINUTIA>(Gallery);
             for (int i = 0; i < Math.Min(MaxMinutiae, Probe.Count); i++)
             {
                 NW_LFS_MINUTIA p = Probe[i];
-                foreach (NW_LFS_MINUTIA g in Gallery)
-                    if (g.Type == p.Type && Math.Abs((p.X - px) - (g.X - gx)) <= 8 && Math.Abs((p.Y - py) - (g.Y - gy)) <= 8) { score++; break; }
+                NW_LFS_MINUTIA g = unpaired.Find(m => m.Type == p.Type && Math.Abs((p.X - px) - (m.X - gx)) <= 2 && Math.Abs((p.Y - py) - (m.Y - gy)) <= 2);
+                if (g != null) { unpaired.Remove(g); score++; }
             }
             return score;
         }

@@ -137,5 +137,35 @@ namespace MELVENIX.Tests
                 }
             });
         }
+            [Fact]
+        public void SequenceCheckMatchesFingersAcrossObjects()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host(Open: false))
+                {
+                    StandInDevice.EquipmentMask = 0x8;
+                    Assert.Equal(0, host.Api.StartSession(BRATETIA.AcquisitionModes.MultipleAcquisition, "P1", BRATETIA.SessionOption.SequenceCheck));
+                    const string Failed = "LCD_SetPreloadedMessageOnStopScreen 31 0";
+                    UInt32 options = Auto | BRATETIA.AcquisitionOption.Segmentation;
+                    // Without segmentation a sequence check is impossible.
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Acquire(2, Auto));
+                    Assert.Equal(BRATETIA.ErrorCodes.BRATETIA_ERR_Segmentation_Required, host.Api.GetErrorCode());
+
+                    host.Scan(Host.Fingers(60, 65, 60, 45));
+                    Assert.Equal(0, host.Acquire(23, options));
+                    // The same index and middle fingers again, as a two-finger slap.
+                    host.Scan(Host.Fingers(60, 65, 0, 0));
+                    Assert.Equal(0, host.Acquire(25, options));
+                    Assert.DoesNotContain(Failed, StandInDevice.EquipmentLog);
+
+                    // Other fingers in their place fail the check and wait for the operator.
+                    host.Scan(Host.SpacedFingers(11, 50, 50, 0, 0, 0));
+                    host.Click("btnRepeat").Click("btnBreak").When(() => Host.Modal() != null, () => Host.Answer(System.Windows.Forms.DialogResult.OK));
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_BreakSequence, host.Acquire(25, options));
+                    Assert.Contains(Failed, StandInDevice.EquipmentLog);
+                }
+            });
+        }
     }
 }

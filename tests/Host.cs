@@ -75,12 +75,17 @@ namespace MELVENIX.Tests
         /// <summary>Fingers side by side: dark ridges on a light ground, each Heights[i] percent tall.</summary>
         public static string Fingers(params int[] Heights)
         {
+            return SpacedFingers(7, Heights);
+        }
+
+        public static string SpacedFingers(int RidgeSpacing, params int[] Heights)
+        {
             return Draw(800, 750, (g, w, h) =>
             {
                 int fw = w / (Heights.Length * 2 + 1);
                 for (int i = 0; i < Heights.Length; i++)
                     if (Heights[i] > 0)
-                        Ridges(g, new Rectangle(fw + i * 2 * fw, h / 6, fw, h * Heights[i] / 100));
+                        Ridges(g, new Rectangle(fw + i * 2 * fw, h / 6, fw, h * Heights[i] / 100), RidgeSpacing);
             });
         }
 
@@ -97,14 +102,14 @@ namespace MELVENIX.Tests
             return path;
         }
 
-        public static void Ridges(Graphics g, Rectangle r)
+        public static void Ridges(Graphics g, Rectangle r, int Spacing = 7)
         {
             using (GraphicsPath clip = new GraphicsPath())
             using (Pen pen = new Pen(Color.FromArgb(30, 30, 30), 3))
             {
                 clip.AddEllipse(r);
                 g.SetClip(clip);
-                for (int y = r.Top; y < r.Bottom; y += 7) g.DrawLine(pen, r.Left, y, r.Right, y + 3);
+                for (int y = r.Top; y < r.Bottom; y += Spacing) g.DrawLine(pen, r.Left, y, r.Right, y + 3);
                 g.ResetClip();
             }
         }
