@@ -217,14 +217,18 @@ namespace GBFINIMG_NET_WRAPPER
             Rectangle area = LastObject;
             bool upperPalm = In.ImageType == NW_GBFINIMG_IMAGE_TYPES.NW_GBFINIMG_INPUT_IMAGE_TYPE_LEFT_HAND_HALF_PALM_UPPER ||
                              In.ImageType == NW_GBFINIMG_IMAGE_TYPES.NW_GBFINIMG_INPUT_IMAGE_TYPE_RIGHT_HAND_HALF_PALM_UPPER;
-            if (upperPalm) area.Height = area.Height * 45 / 100;
+            if (upperPalm) area.Height = area.Height * 40 / 100;
             List<Rectangle> runs = Imaging.ColumnRuns(img, w, h, area, Math.Max(3, w / 100));
 
             if (!IsSlapType(In.ImageType))
             {
-                // Processing of one object: the single finger is the widest run; the palms,
-                // joints and tips are the whole dark region.
+                // Processing of one object: the single finger is the widest run; the palms and
+                // tips are the whole dark region, and a joint finger's first segment is its distal
+                // phalanx (the top third, or the top half of a thumb).
                 Rectangle box = LastObject;
+                if (In.ImageType >= NW_GBFINIMG_IMAGE_TYPES.NW_GBFINIMG_INPUT_IMAGE_TYPE_ROLLED_JOINT_FINGER_FV1 &&
+                    In.ImageType <= NW_GBFINIMG_IMAGE_TYPES.NW_GBFINIMG_INPUT_IMAGE_TYPE_FLAT_JOINT_FINGER_FV4)
+                    box = (In.Options & NW_GBFINIMG_SEGMENTATION_OPTIONS.NW_GBFINIMG_JOINT_FINGER_IS_THUMB) != 0 ? Band(0, 50) : Band(0, 33);
                 if (In.ImageType == NW_GBFINIMG_IMAGE_TYPES.NW_GBFINIMG_INPUT_IMAGE_TYPE_SINGLE_FINGER && runs.Count > 1)
                 {
                     Out.Diag.NW_GBFINIMG_NET_WRAPPER_NO_DIAG = false;
