@@ -20,13 +20,7 @@ namespace MELVENIX
         public UnavailabilityReasonForm(AcquisitionForm Owner)
         {
             this.OwnerForm = Owner;
-        }
-
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            BRATETIA MSGUIRef = OwnerForm.MSGUIRef;
-            this.Text = MSGUIRef.GetLocalizedString("Specify_Unavailability_Reason");
+            this.Text = Owner.MSGUIRef.GetLocalizedString("Specify_Unavailability_Reason");
             this.StartPosition = FormStartPosition.CenterParent;
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MinimizeBox = false;
@@ -34,7 +28,13 @@ namespace MELVENIX
             this.ShowInTaskbar = false;
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+        }
 
+        /// <summary>One row for each item of UnavailabilityReasonList, which the caller fills before showing.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            BRATETIA MSGUIRef = OwnerForm.MSGUIRef;
             TableLayoutPanel Table = new TableLayoutPanel();
             Table.AutoSize = true;
             Table.ColumnCount = 2;

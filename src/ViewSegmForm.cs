@@ -11,14 +11,18 @@ namespace MELVENIX
     {
         public Bitmap bmpImage;
 
-        protected override void OnLoad(EventArgs e)
+        public ViewSegmForm()
         {
-            base.OnLoad(e);
             this.StartPosition = FormStartPosition.CenterParent;
             this.MinimizeBox = false;
             this.MaximizeBox = false;
             this.ShowInTaskbar = false;
             this.AutoScroll = true;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
             PictureBox pboxSegment = new PictureBox();
             pboxSegment.SizeMode = PictureBoxSizeMode.AutoSize;
             pboxSegment.Image = bmpImage;

@@ -136,12 +136,16 @@ namespace MELVENIX.Tests
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 40 })
             {
                 int next = 0;
+                Exception failed = null;
                 timer.Tick += (s, e) =>
                 {
+                    // A failed step ends Acquire with its exception.
+                    if (failed != null) { timer.Stop(); throw new Exception("step failed", failed); }
                     if (next >= Steps.Count || !Steps[next].Key()) return;
                     Progress = "step " + next + " of object " + ObjectID;
+                    Action step = Steps[next++].Value;
                     // Posted, so that a modal dialog the step opens does not stop the script.
-                    Dialog.BeginInvoke(Steps[next++].Value);
+                    Dialog.BeginInvoke((Action)(() => { try { step(); } catch (Exception x) { failed = x; } }));
                 };
                 timer.Start();
                 Int32 result = Api.Acquire(ObjectID, Options, Image, out SizeX, out SizeY, out Dpi);
