@@ -167,5 +167,69 @@ namespace MELVENIX.Tests
                 }
             });
         }
+            [Fact]
+        public void RollPreviewEndsByHandAndArtefactsHoldTheResult()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    // A solid stripe across the ridges leaves two artefact columns in the composite.
+                    host.Scan(Host.Draw(400, 500, (g, w, h) =>
+                    {
+                        Host.Ridges(g, new Rectangle(100, 80, 200, 340));
+                        g.FillRectangle(Brushes.Black, 190, 120, 20, 260);
+                    }));
+                    Assert.Equal(0, host.Api.SetArtefactsThresholds(0, 1));
+                    string artefacts = null;
+                    host.Click("btnStop")
+                        .When(() => Host.Enabled("btnAccept"), () => { artefacts = Host.Find<System.Windows.Forms.Label>("lblArtefacsSize").Text; })
+                        .Click("btnAccept");
+                    Assert.Equal(0, host.Acquire(13, BRATETIA.AcquisitionOption.Autoaccept | BRATETIA.AcquisitionOption.RollPreviewManualStop));
+                    Assert.Equal("2", artefacts);
+                }
+            });
+        }
+            [Fact]
+        public void LeftSlapSegmentIndexesRunFromIndexToLittle()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    // Index 0 names the index finger on both hands; on a left hand it lies rightmost.
+                    Assert.Equal(0, host.Api.SetSegmentImageSize(22, 0, 300, 300));
+                    host.Scan(Host.Fingers(45, 60, 65, 60));
+                    Assert.Equal(0, host.Acquire(22, Auto | BRATETIA.AcquisitionOption.Segmentation));
+                    Boolean available; Int32 reason, quality; Size indexSize, littleSize;
+                    Rectangle index = Segment(host.Api, 0, out available, out reason, out quality, out indexSize);
+                    Rectangle little = Segment(host.Api, 3, out available, out reason, out quality, out littleSize);
+                    Assert.True(index.Left > little.Right);
+                    Assert.True(index.Height > little.Height);
+                    Assert.Equal(new Size(300, 300), indexSize);
+                    Assert.Equal(new Size(500, 500), littleSize);
+                }
+            });
+        }
+
+        [Fact]
+        public void AcquisitionOptionsMapToTheScannerOptionsItSupports()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host())
+                {
+                    host.Scan(Host.Fingers(60));
+                    Assert.Equal(0, host.Acquire(2, Auto | BRATETIA.AcquisitionOption.FullResPreview | BRATETIA.AcquisitionOption.HighSpeedPreview |
+                                                    BRATETIA.AcquisitionOption.RollPreviewManualStop));
+                    Assert.Equal(0x1u | 0x10u | 0x40u, (UInt32)Host.Field("ScanOptions"));
+                    // On rolls no-preview comes before manual preview stop, and autocapture is left out.
+                    Assert.Equal(0, host.Acquire(12, Auto | BRATETIA.AcquisitionOption.NoRollPreview | BRATETIA.AcquisitionOption.RollPreviewManualStop));
+                    Assert.Equal(0x2u, (UInt32)Host.Field("ScanOptions"));
+                    Assert.Equal(0, host.Acquire(12, Auto | BRATETIA.AcquisitionOption.RollPreviewType));
+                    Assert.Equal(0x8u, (UInt32)Host.Field("ScanOptions"));
+                }
+            });
+        }
     }
 }

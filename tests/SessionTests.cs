@@ -29,5 +29,23 @@ namespace MELVENIX.Tests
                 }
             });
         }
+            [Fact]
+        public void At1000DpiImagesDoubleAndQualityIsTakenAt500()
+        {
+            Ui.Run(() =>
+            {
+                using (Host host = new Host(Open: false))
+                {
+                    StandInDevice.SetResolution1000Dpi(true);
+                    Assert.Equal(0, host.Api.StartSession(BRATETIA.AcquisitionModes.MultipleAcquisition, "P1", 0));
+                    host.Scan(Host.Fingers(60));
+                    Assert.Equal(0, host.Acquire(2, BRATETIA.AcquisitionOption.Autocapture | BRATETIA.AcquisitionOption.Autoaccept));
+                    Assert.Equal(new[] { 1000, 1000, 1000 }, new[] { host.SizeX, host.SizeY, host.Dpi });
+                    Int32 quality;
+                    host.Api.GetIAFISQuality(2, BRATETIA.QualityAlgorithms.NFIQAlgorithm, out quality);
+                    Assert.InRange(quality, 1, 5);
+                }
+            });
+        }
     }
 }
