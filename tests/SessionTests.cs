@@ -18,7 +18,9 @@ namespace MELVENIX.Tests
                 using (Host host = new Host())
                 {
                     host.Scan(Host.Fingers(60));
-                    Int32 result = host.Acquire(2, BRATETIA.AcquisitionOption.Autocapture | BRATETIA.AcquisitionOption.Autoaccept);
+                    // Without a sounder on the device, the end of the scan beeps on the PC.
+                    Int32 result = host.Acquire(2, BRATETIA.AcquisitionOption.Autocapture | BRATETIA.AcquisitionOption.Autoaccept |
+                                                   BRATETIA.AcquisitionOption.Sound);
                     Assert.Equal(BRATETIA.ReturnCodes.Ret_Success, result);
                     Assert.Equal(500, host.SizeX);
                     Assert.Equal(500, host.SizeY);
