@@ -38,7 +38,7 @@ namespace MELVENIX.Tests
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
                 Queue.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
-                if (!done.Wait(TimeSpan.FromSeconds(60))) { System.Diagnostics.Process.Start("import", "-window root /tmp/hang.png").WaitForExit(); throw new TimeoutException("UI step hung after " + Host.Progress); }
+                if (!done.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("UI step hung after " + Host.Progress);
             }
             if (error != null) throw new Exception(error.Message, error);
         }
@@ -54,6 +54,7 @@ namespace MELVENIX.Tests
         public Byte[] Image = new Byte[3200 * 3000];
         public Int32 SizeX, SizeY, Dpi;
         public static string Progress = "";
+        private readonly List<string> Drawn = new List<string>();
         private readonly List<KeyValuePair<Func<bool>, Action>> Steps = new List<KeyValuePair<Func<bool>, Action>>();
 
         public Host(UInt32 SessionOptions = 0, Int32 Mode = BRATETIA.AcquisitionModes.MultipleAcquisition, bool Open = true)
@@ -70,6 +71,7 @@ namespace MELVENIX.Tests
             Api.StopSession();
             NW_GBFINIMG_ProcessImage.StandInSetLicenseResult(2);
             Environment.SetEnvironmentVariable(StandInDevice.ImageVariable, null);
+            Drawn.ForEach(File.Delete);
         }
 
         /// <summary>Fingers side by side: dark ridges on a light ground, each Heights[i] percent tall.</summary>
@@ -117,6 +119,7 @@ namespace MELVENIX.Tests
         public void Scan(string ImagePath)
         {
             Environment.SetEnvironmentVariable(StandInDevice.ImageVariable, ImagePath);
+            Drawn.Add(ImagePath);
         }
 
         /// <summary>When the condition holds during Acquire, the action runs (steps in order).</summary>
