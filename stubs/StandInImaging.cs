@@ -138,13 +138,17 @@ namespace ScannerStandIns
         {
             ImageStats s = Analyze(img, w, h, box);
             if (s.Empty || box.Width <= 0 || box.Height <= 0) return 0;
-            return Validity(img, w, h, box) * Math.Min(128, (int)s.Contrast) / 128;
+            return Validity(s, box) * Math.Min(128, (int)s.Contrast) / 128;
         }
 
         /// <summary>100 when half the object's box is ridge; a solid blob or a trace gives less.</summary>
         public static int Validity(byte[] img, int w, int h, Rectangle box)
         {
-            ImageStats s = Analyze(img, w, h, box);
+            return Validity(Analyze(img, w, h, box), box);
+        }
+
+        private static int Validity(ImageStats s, Rectangle box)
+        {
             if (s.Empty) return 0;
             double share = (double)s.DarkCount / Math.Max(1, box.Width * box.Height);
             return (int)Math.Max(0, 100 - Math.Abs(share - 0.5) * 200);
