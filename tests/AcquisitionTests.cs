@@ -9,15 +9,6 @@ namespace MELVENIX.Tests
     {
         private const UInt32 Auto = BRATETIA.AcquisitionOption.Autocapture | BRATETIA.AcquisitionOption.Autoaccept;
 
-        private static Rectangle Segment(BRATETIA Api, Int32 Index, out Boolean Available, out Int32 Reason, out Int32 Quality, out Size ImageSize)
-        {
-            Int32 l, t, r, b, sx, sy, dpi;
-            Assert.Equal(0, Api.GetSegmentationResult(Index, BRATETIA.QualityAlgorithms.NFIQAlgorithm, out Available, out l, out t, out r, out b,
-                                                      out Reason, out Quality, new Byte[1000 * 1000], out sx, out sy, out dpi));
-            ImageSize = new Size(sx, sy);
-            return Rectangle.FromLTRB(l, t, r, b);
-        }
-
         [Fact]
         public void ImageSizeIsClampedToTheDeviceAndCutsTheImage()
         {
@@ -73,7 +64,7 @@ namespace MELVENIX.Tests
                     for (Int32 i = 0; i < 4; i++)
                     {
                         Boolean available; Int32 reason, quality; Size size;
-                        Rectangle box = Segment(host.Api, i, out available, out reason, out quality, out size);
+                        Rectangle box = host.Segment(i, out available, out reason, out quality, out size);
                         Assert.True(available);
                         Assert.InRange(quality, 1, 5);
                         Assert.Equal(new Size(500, 500), size);
@@ -96,12 +87,12 @@ namespace MELVENIX.Tests
                     host.Scan(Host.Fingers(60, 0, 60, 45));
                     Assert.Equal(0, host.Acquire(23, Auto | BRATETIA.AcquisitionOption.Segmentation));
                     Boolean available; Int32 reason, quality; Size size;
-                    Segment(host.Api, 1, out available, out reason, out quality, out size);
+                    host.Segment(1, out available, out reason, out quality, out size);
                     Assert.False(available);
                     Assert.Equal(BRATETIA.UnavailabilityReason.Amputated, reason);
-                    Segment(host.Api, 2, out available, out reason, out quality, out size);
+                    host.Segment(2, out available, out reason, out quality, out size);
                     Assert.Equal(new Size(500, 500), size);
-                    Segment(host.Api, 3, out available, out reason, out quality, out size);
+                    host.Segment(3, out available, out reason, out quality, out size);
                     Assert.True(available);
                     Assert.Equal(new Size(300, 300), size);
                 }
@@ -119,7 +110,7 @@ namespace MELVENIX.Tests
                     host.Scan(Host.Fingers(60, 65, 60, 45));
                     Assert.Equal(0, host.Acquire(23, live));
                     Boolean available; Int32 reason, quality; Size size;
-                    Segment(host.Api, 0, out available, out reason, out quality, out size);
+                    host.Segment(0, out available, out reason, out quality, out size);
                     Assert.True(available);
 
                     // Quality the live segments cannot reach: autocapture stays blocked until the
@@ -202,8 +193,8 @@ namespace MELVENIX.Tests
                     host.Scan(Host.Fingers(45, 60, 65, 60));
                     Assert.Equal(0, host.Acquire(22, Auto | BRATETIA.AcquisitionOption.Segmentation));
                     Boolean available; Int32 reason, quality; Size indexSize, littleSize;
-                    Rectangle index = Segment(host.Api, 0, out available, out reason, out quality, out indexSize);
-                    Rectangle little = Segment(host.Api, 3, out available, out reason, out quality, out littleSize);
+                    Rectangle index = host.Segment(0, out available, out reason, out quality, out indexSize);
+                    Rectangle little = host.Segment(3, out available, out reason, out quality, out littleSize);
                     Assert.True(index.Left > little.Right);
                     Assert.True(index.Height > little.Height);
                     Assert.Equal(new Size(300, 300), indexSize);

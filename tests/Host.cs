@@ -158,6 +158,19 @@ namespace MELVENIX.Tests
             }
         }
 
+        /// <summary>
+        /// Segment Index of the last acquisition: its box, and through the outs the rest. Areas
+        /// without an image of their own (interdigital, phalanges, joints) are read WithImage false.
+        /// </summary>
+        public Rectangle Segment(Int32 Index, out Boolean Available, out Int32 Reason, out Int32 Quality, out Size ImageSize, bool WithImage = true)
+        {
+            Int32 l, t, r, b, sx, sy, dpi;
+            Assert.Equal(0, Api.GetSegmentationResult(Index, BRATETIA.QualityAlgorithms.NFIQAlgorithm, out Available, out l, out t, out r, out b,
+                                                      out Reason, out Quality, WithImage ? new Byte[1000 * 1000] : null, out sx, out sy, out dpi));
+            ImageSize = new Size(sx, sy);
+            return Rectangle.FromLTRB(l, t, r, b);
+        }
+
         public static Form Dialog
         {
             get { return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AcquisitionForm"); }

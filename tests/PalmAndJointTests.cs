@@ -19,14 +19,6 @@ namespace MELVENIX.Tests
             });
         }
 
-        private static Rectangle Segment(BRATETIA Api, Int32 Index, out Boolean Available)
-        {
-            Int32 l, t, r, b, reason, quality, sx, sy, dpi;
-            Assert.Equal(0, Api.GetSegmentationResult(Index, BRATETIA.QualityAlgorithms.GBAlgorithm, out Available, out l, out t, out r, out b,
-                                                      out reason, out quality, null, out sx, out sy, out dpi));
-            return Rectangle.FromLTRB(l, t, r, b);
-        }
-
         [Fact]
         public void PalmsThenarAndJointsAreProcessedIntoTheirAreas()
         {
@@ -43,7 +35,7 @@ namespace MELVENIX.Tests
                     Assert.Equal(0, host.Click("btnAccept").Acquire(28, BRATETIA.AcquisitionOption.Autocapture | quality | BRATETIA.AcquisitionOption.Segmentation));
                     Assert.Equal(0, host.Api.GetIAFISQuality(28, BRATETIA.QualityAlgorithms.GBAlgorithm, out gb));
                     Assert.InRange(gb, 1, 100);
-                    Rectangle interdigital = Segment(host.Api, 0, out available);
+                    Rectangle interdigital = host.Segment(0, out available, out _, out _, out _, false);
                     Assert.True(available);
                     Assert.InRange(interdigital.Top, 300, 450);
 
@@ -53,7 +45,7 @@ namespace MELVENIX.Tests
                     Rectangle previous = Rectangle.Empty;
                     for (Int32 i = 0; i < 4; i++)
                     {
-                        Rectangle finger = Segment(host.Api, i, out available);
+                        Rectangle finger = host.Segment(i, out available, out _, out _, out _, false);
                         Assert.True(available);
                         Assert.True(finger.Left > previous.Right && finger.Bottom < 1300);
                         previous = finger;
@@ -68,9 +60,9 @@ namespace MELVENIX.Tests
                     // Rolled joint of the right index: distal and middle phalanges from the top down.
                     host.Scan(Host.Draw(400, 1250, (g, w, h) => Host.Ridges(g, new Rectangle(120, 100, 160, 1050))));
                     Assert.Equal(0, host.Click("btnAccept").Acquire(36, BRATETIA.AcquisitionOption.Segmentation));
-                    Rectangle distal = Segment(host.Api, 0, out available);
+                    Rectangle distal = host.Segment(0, out available, out _, out _, out _, false);
                     Assert.True(available);
-                    Rectangle middle = Segment(host.Api, 1, out available);
+                    Rectangle middle = host.Segment(1, out available, out _, out _, out _, false);
                     Assert.True(available);
                     Assert.True(distal.Bottom <= middle.Top + 2 && distal.Top < middle.Top);
                 }

@@ -74,8 +74,7 @@ namespace MELVENIX.Tests
                     Assert.Equal(new Size(500, 500), viewed);
                     Assert.Equal(little.Y + 20, ViewBox(3).Y);
                     Boolean available;
-                    Int32 l, t, r, b, reason, quality, sx, sy, dpi;
-                    host.Api.GetSegmentationResult(0, 1, out available, out l, out t, out r, out b, out reason, out quality, null, out sx, out sy, out dpi);
+                    host.Segment(0, out available, out _, out _, out _);
                     Assert.True(available);
                 }
             });

@@ -48,11 +48,10 @@ namespace MELVENIX.Tests
                     Assert.Equal(0, host.Acquire(23, BRATETIA.AcquisitionOption.Autocapture | BRATETIA.AcquisitionOption.Segmentation |
                                                      BRATETIA.AcquisitionOption.AutoIncompleteSlapSegm));
                     Boolean available;
-                    Int32 l, t, r, b, quality, sx, sy, dpi;
-                    host.Api.GetSegmentationResult(3, 1, out available, out l, out t, out r, out b, out reason, out quality, null, out sx, out sy, out dpi);
+                    host.Segment(3, out available, out reason, out _, out _);
                     Assert.False(available);
                     Assert.Equal(BRATETIA.UnavailabilityReason.Amputated, reason);
-                    host.Api.GetSegmentationResult(2, 1, out available, out l, out t, out r, out b, out reason, out quality, null, out sx, out sy, out dpi);
+                    host.Segment(2, out available, out _, out _, out _);
                     Assert.True(available);
                 }
             });
