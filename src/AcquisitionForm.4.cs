@@ -246,7 +246,7 @@ namespace MELVENIX
 
                 // Process segmentation results
                 bool SequenceCheckDisabled = false;
-                int SeqCheckMatch = 0;
+                int SeqCheckMatch = 0, SeqCheckCount = 0;
                 int SumInc = 0, CntInc = 0;
                 int AverageInclination;
                 if (BadSegmData == false)
@@ -348,6 +348,7 @@ namespace MELVENIX
                         else
                         {
                             SequenceCheckDisabled = true;
+                            SeqCheckCount++;
                             bool MatchPassed = CheckSequence(OutputData.Segment_List[row].FingerID, MinutiaList);
                             if (MatchPassed)
                                 SeqCheckMatch++;
@@ -428,7 +429,7 @@ namespace MELVENIX
 
                 // SequenceCheckResult is only ever cleared here and is never set to true by this
                 // method.
-                if (SequenceCheckDisabled && SeqCheckMatch < OutputData.Segment_List.Count - 1)
+                if (SequenceCheckDisabled && SeqCheckMatch < SeqCheckCount - 1)
                     SequenceCheckResult = false;
 
                 return (true);

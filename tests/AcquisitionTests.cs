@@ -143,6 +143,15 @@ namespace MELVENIX.Tests
                     Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Acquire(2, Auto));
                     Assert.Equal(BRATETIA.ErrorCodes.BRATETIA_ERR_Segmentation_Required, host.Api.GetErrorCode());
 
+                    // Fingers taken for the first time are not compared: index and middle, then the right four.
+                    host.Scan(Host.Fingers(60, 65, 0, 0));
+                    Assert.Equal(0, host.Acquire(25, options));
+                    host.Scan(Host.Fingers(60, 65, 60, 45));
+                    Assert.Equal(0, host.Acquire(23, options));
+                    Assert.DoesNotContain(Failed, StandInDevice.EquipmentLog);
+                    host.Api.StopSession();
+                    Assert.Equal(0, host.Api.StartSession(BRATETIA.AcquisitionModes.MultipleAcquisition, "P1", BRATETIA.SessionOption.SequenceCheck));
+
                     host.Scan(Host.Fingers(60, 65, 60, 45));
                     Assert.Equal(0, host.Acquire(23, options));
                     // The same index and middle fingers again, as a two-finger slap.
