@@ -289,16 +289,12 @@ namespace MELVENIX
 
 			if(PreviewPhase)
 			{
-				if(BRATETIA.CheckMask(EventInfo, BRATETIA.EventInformationMask.GBMS_EVENT_FULL_RES_PREVIEW_INFO))
-				{
-					// This modality mixes Full and Preview
-					FullResImage = true;
-				}
+				// This modality mixes Full and Preview, so each preview frame says which it is.
+				FullResImage = BRATETIA.CheckMask(EventInfo, BRATETIA.EventInformationMask.GBMS_EVENT_FULL_RES_PREVIEW_INFO);
 			}
 			else
 			{
-				// FullResImage is never reset in this method. Once any full-res frame arrives,
-				// every later frame goes to bmpImage.
+				// After the preview phase every frame goes to bmpImage.
 				FullResImage = true;
 			}
 

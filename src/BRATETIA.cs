@@ -1064,8 +1064,8 @@ namespace MELVENIX
                 return ReturnCodes.Ret_Failure;
             }
 
-            // There are four segment slots, matching the size of SegmCfgData.
-            if (Index < 0 || Index > 3)
+            // There are four segment slots, matching the size of SegmCfgData; ID 24 has two.
+            if (Index < 0 || Index > 3 || (ScannedObjectID == 24 && Index > 1))
             {
                 SetError(GetLocalizedString("Err_MSGUI_Invalid_Parameter"), ErrorCodes.BRATETIA_ERR_Invalid_Parameter);
                 return ReturnCodes.Ret_Failure;
@@ -1138,7 +1138,7 @@ namespace MELVENIX
                 return ReturnCodes.Ret_Failure;
             }
 
-            if (Index < 0 || Index > 3)
+            if (Index < 0 || Index > 3 || (ScannedObjectID == 24 && Index > 1))
             {
                 SetError(GetLocalizedString("Err_MSGUI_Invalid_Parameter"), ErrorCodes.BRATETIA_ERR_Invalid_Parameter);
                 return ReturnCodes.Ret_Failure;
@@ -1187,7 +1187,7 @@ namespace MELVENIX
                 return ReturnCodes.Ret_Failure;
             }
 
-            if (Index < 0 || Index > 3)
+            if (Index < 0 || Index > 3 || (ScannedObjectID == 24 && Index > 1))
             {
                 SetError(GetLocalizedString("Err_MSGUI_Invalid_Parameter"), ErrorCodes.BRATETIA_ERR_Invalid_Parameter);
                 return ReturnCodes.Ret_Failure;

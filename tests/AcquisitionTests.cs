@@ -23,6 +23,10 @@ namespace MELVENIX.Tests
                     Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetQualityThresholds(2, 1, 6));
                     Assert.Equal(0, host.Api.SetQualityAlgorithm(BRATETIA.QualityAlgorithms.GBAlgorithm));
                     Assert.Equal(0, host.Api.SetQualityThresholds(2, 1, 60));
+                    // Object 24 has two segments, so Index 2 is refused by each segment setter.
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetSegmentImageSize(24, 2, 300, 300));
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetSegmentQualityThresholds(24, 2, 1, 60));
+                    Assert.Equal(BRATETIA.ReturnCodes.Ret_Failure, host.Api.SetSegmentUnavailabilityReason(24, 3, BRATETIA.UnavailabilityReason.Amputated));
 
                     host.Scan(Host.Fingers(60));
                     Assert.Equal(0, host.Acquire(2, Auto));
