@@ -155,6 +155,7 @@ namespace MELVENIX
                     }
 
                 }
+                ShadowMarkerPen.Dispose();
             }
             catch (Exception ex)
             {
@@ -783,10 +784,10 @@ namespace MELVENIX
                         ValidHeight = (int)ImageSizeY;
                     }
                     
-                    // Moving X or Y up to 0 leaves Width unchanged, so the box's right edge moves
-                    // right as well; the Right test below then trims against that shifted edge.
-                    if (SegmData[i].BoundingBox.RealRect.X < 0) { SegmData[i].BoundingBox.RealRect.X = 0; }
-                    if (SegmData[i].BoundingBox.RealRect.Y < 0) { SegmData[i].BoundingBox.RealRect.Y = 0; }
+                    // Moving X or Y up to 0 shrinks Width or Height by as much, so the box's right
+                    // and bottom edges stay where they were.
+                    if (SegmData[i].BoundingBox.RealRect.X < 0) { SegmData[i].BoundingBox.RealRect.Width += SegmData[i].BoundingBox.RealRect.X; SegmData[i].BoundingBox.RealRect.X = 0; }
+                    if (SegmData[i].BoundingBox.RealRect.Y < 0) { SegmData[i].BoundingBox.RealRect.Height += SegmData[i].BoundingBox.RealRect.Y; SegmData[i].BoundingBox.RealRect.Y = 0; }
                     if (SegmData[i].BoundingBox.RealRect.Right > ValidWidth)
                     {
                         SegmData[i].BoundingBox.RealRect.Width = ValidWidth - SegmData[i].BoundingBox.RealRect.X;

@@ -479,9 +479,10 @@ namespace MELVENIX
             if ((BRATETIA.IsSlap(ScannedObject.ScannedObjectID)) || (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID)))
             {
                 // When the session option requires it and some segments are missing, the operator
-                // must give reasons. Cancelling leaves btnAccept disabled and the image unsaved.
+                // must give reasons. Cancelling enables btnAccept again and leaves the image unsaved.
                 if ((BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x1)) && (BRATETIA.CheckMask(MSGUIRef.SessionOptions, 0x2)) && (AreSegmentsAllFound() == false) && (AskUnavailabilityReason() == false))
                 {
+                    btnAccept.Enabled = true;
                     return;
                 }
             }
@@ -496,9 +497,10 @@ namespace MELVENIX
             }
             if (ClippingRect.Visible == true)
             {
-                // The clone keeps the 8-bit indexed format. The previous bitmap is replaced, not
-                // disposed, here.
+                // The clone keeps the 8-bit indexed format. The previous bitmap is disposed.
+                Bitmap bmpFullImage = bmpImage;
                 bmpImage = bmpImage.Clone(ClippingRect.RealRect, PixelFormat.Format8bppIndexed);
+                bmpFullImage.Dispose();
             }
             if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x4))
             {
@@ -684,11 +686,13 @@ namespace MELVENIX
                 {
                     Pen ClipPen = new Pen(Color.Blue, 2);
                     g.DrawRectangle(ClipPen, ClippingRect.ViewRect);
+                    ClipPen.Dispose();
                 }
                 if (StripeRect.Visible == true)
                 {
                     Pen StripePen = new Pen(Color.Black, 1);
                     g.DrawRectangle(StripePen, StripeRect.ViewRect);
+                    StripePen.Dispose();
                 }
                 Pen SegmPen = new Pen(Color.Fuchsia, 2);
                 SegmPen.DashStyle = DashStyle.Dash;
@@ -726,6 +730,7 @@ namespace MELVENIX
                         }
                     }
                 }
+                SegmPen.Dispose();
                 // The marker frame is drawn for rolled objects unless option bit 0x00010000 is
                 // set.
                 if ((BRATETIA.IsRolled(ScannedObject.ScannedObjectID)) && (MarkerFrame != null) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x00010000) == false))

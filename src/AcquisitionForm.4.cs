@@ -307,7 +307,9 @@ namespace MELVENIX
                             CropRect.Width = (int)MSGUIRef.SegmCfgData[Index].ImageSizeX;
                             CropRect.Height = (int)MSGUIRef.SegmCfgData[Index].ImageSizeY;
 
+                            Bitmap bmpFullSegment = SegmData[Index].bmpImage;
                             SegmData[Index].bmpImage = SegmData[Index].bmpImage.Clone(CropRect, PixelFormat.Format8bppIndexed);
+                            bmpFullSegment.Dispose();
                         }
 
                         System.Collections.Generic.List<LFS_NET_WRAPPER.NW_LFS_MINUTIA> MinutiaList;

@@ -63,10 +63,11 @@ namespace MELVENIX
 					ResetSegments();
 					pboxImage.Refresh();
 				}
-				// On the automatic-skip path a refused unavailability reason returns with the
-				// button still disabled.
+				// On the automatic-skip path a refused unavailability reason enables the button
+				// again.
 				if (!AskUnavailabilityReason())
 				{
+					btnSkip.Enabled = true;
 					return;
 				}
 			}
@@ -162,6 +163,7 @@ namespace MELVENIX
 			frm.bmpImage = SegmData[CurrSegmIndex].bmpImage;
 			frm.Text = SegmData[CurrSegmIndex].FingerText;
 			frm.ShowDialog();
+			frm.Dispose();
 		}
 
 		private void SetGUIStrings()

@@ -513,6 +513,7 @@ namespace MELVENIX
             // Cancel returns false and writes no reasons.
             if (Dlg.ShowDialog() == DialogResult.Cancel)
             {
+                Dlg.Dispose();
                 return false;
             }
 
@@ -538,6 +539,7 @@ namespace MELVENIX
                 ScannedObject.UnavailabilityReason = Dlg.UnavailabilityReasonList[0].Reason;
             }
 
+            Dlg.Dispose();
             return true;
         }
         

@@ -187,8 +187,8 @@ namespace MELVENIX
                     // the control ends up aligned with the far edge.
                     if (Rect.X < 0) Rect.X = 0;
                     if (Rect.Y < 0) Rect.Y = 0;
-                    if (Rect.Right > Ctrl.Right) Rect.X = Ctrl.Right - Rect.Width;
-                    if (Rect.Bottom > Ctrl.Bottom) Rect.Y = Ctrl.Bottom - Rect.Height;
+                    if (Rect.Right > Ctrl.ClientSize.Width) Rect.X = Ctrl.ClientSize.Width - Rect.Width;
+                    if (Rect.Bottom > Ctrl.ClientSize.Height) Rect.Y = Ctrl.ClientSize.Height - Rect.Height;
                     break;
                 /// Change left side of the rectangle
                 case SizeOperations.Left:
@@ -352,6 +352,7 @@ namespace MELVENIX
                 ImageFont.Dispose();
                 NormalBrush.Dispose();
                 QualityBrush.Dispose();
+                Format.Dispose();
             }
             catch (Exception Exception)
             {

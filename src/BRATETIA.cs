@@ -1485,6 +1485,13 @@ namespace MELVENIX
         public Int32 StopSession()
         {
 
+            // check if session is open
+            if (!this.OnSession)
+            {
+                SetError(GetLocalizedString("Err_MSGUI_Session_Not_Open"), ErrorCodes.BRATETIA_ERR_Session_Not_Open);
+                return ReturnCodes.Ret_Failure;
+            }
+
             // check if acquisition is on course
             if (this.OnAcquisition)
                 return ReturnCodes.Ret_BusyAcquiring;
@@ -2005,32 +2012,37 @@ namespace MELVENIX
                 System.Drawing.Imaging.BitmapData bmpupt = bmpImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.WriteOnly,
                                                                 System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
-                // GDI+ pads each row to a 4-byte stride. For example, a width of 501 gives a
-                // stride of 504, so each row carries 3 pad bytes. Without padding the whole image
-                // is copied at once; otherwise it is copied row by row, skipping the pad.
-                Int32 padbytes = bmpupt.Stride - bmpImage.Width;
-                if (padbytes == 0)
+                try
                 {
-                    // RawImage must hold at least Width*Height bytes. Errors are caught below and
-                    // shown in a message box instead of being thrown.
-                    System.Runtime.InteropServices.Marshal.Copy(RawImage, 0, bmpupt.Scan0, bmpImage.Width * bmpImage.Height);
-                }
-                else
-                {
-                    // Rows are read from the raw buffer Width bytes apart and written Stride bytes
-                    // apart in the bitmap.
-                    Int32 ImgPos = 0;
-                    Int64 BmpPos = bmpupt.Scan0.ToInt64();
-                    for (Int32 i = 0; i < bmpImage.Height; i++)
+                    // GDI+ pads each row to a 4-byte stride. For example, a width of 501 gives a
+                    // stride of 504, so each row carries 3 pad bytes. Without padding the whole image
+                    // is copied at once; otherwise it is copied row by row, skipping the pad.
+                    Int32 padbytes = bmpupt.Stride - bmpImage.Width;
+                    if (padbytes == 0)
                     {
-                        System.Runtime.InteropServices.Marshal.Copy(RawImage, ImgPos, (IntPtr)BmpPos, bmpImage.Width);
-                        BmpPos += bmpupt.Stride;
-                        ImgPos += bmpImage.Width;
+                        // RawImage must hold at least Width*Height bytes. Errors are caught below and
+                        // shown in a message box instead of being thrown.
+                        System.Runtime.InteropServices.Marshal.Copy(RawImage, 0, bmpupt.Scan0, bmpImage.Width * bmpImage.Height);
                     }
+                    else
+                    {
+                        // Rows are read from the raw buffer Width bytes apart and written Stride bytes
+                        // apart in the bitmap.
+                        Int32 ImgPos = 0;
+                        Int64 BmpPos = bmpupt.Scan0.ToInt64();
+                        for (Int32 i = 0; i < bmpImage.Height; i++)
+                        {
+                            System.Runtime.InteropServices.Marshal.Copy(RawImage, ImgPos, (IntPtr)BmpPos, bmpImage.Width);
+                            BmpPos += bmpupt.Stride;
+                            ImgPos += bmpImage.Width;
+                        }
 
+                    }
                 }
-
-                bmpImage.UnlockBits(bmpupt);
+                finally
+                {
+                    bmpImage.UnlockBits(bmpupt);
+                }
 
             }
             catch (Exception ex)
@@ -2059,27 +2071,32 @@ namespace MELVENIX
             System.Drawing.Imaging.BitmapData bmpupt = bmpImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly,
                                                                             System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
-            // This is the inverse of CopyRawImageIntoBitmap: the padding bytes of each bitmap row
-            // are dropped, so RawImage receives a tightly packed Width*Height array.
-            Int32 padbytes = bmpupt.Stride - bmpImage.Width;
-            if (padbytes == 0)
+            try
             {
-                System.Runtime.InteropServices.Marshal.Copy(bmpupt.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
-            }
-            else
-            {
-                Int32 ImgPos = 0;
-                Int64 BmpPos = bmpupt.Scan0.ToInt64();
-                for (Int32 i = 0; i < bmpImage.Height; i++)
+                // This is the inverse of CopyRawImageIntoBitmap: the padding bytes of each bitmap row
+                // are dropped, so RawImage receives a tightly packed Width*Height array.
+                Int32 padbytes = bmpupt.Stride - bmpImage.Width;
+                if (padbytes == 0)
                 {
-                    System.Runtime.InteropServices.Marshal.Copy((IntPtr)BmpPos, RawImage, ImgPos, bmpImage.Width);
-                    BmpPos += bmpupt.Stride;
-                    ImgPos += bmpImage.Width;
+                    System.Runtime.InteropServices.Marshal.Copy(bmpupt.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
                 }
+                else
+                {
+                    Int32 ImgPos = 0;
+                    Int64 BmpPos = bmpupt.Scan0.ToInt64();
+                    for (Int32 i = 0; i < bmpImage.Height; i++)
+                    {
+                        System.Runtime.InteropServices.Marshal.Copy((IntPtr)BmpPos, RawImage, ImgPos, bmpImage.Width);
+                        BmpPos += bmpupt.Stride;
+                        ImgPos += bmpImage.Width;
+                    }
 
+                }
             }
-
-            bmpImage.UnlockBits(bmpupt);
+            finally
+            {
+                bmpImage.UnlockBits(bmpupt);
+            }
         }
 
         public static void SetGrayPalette(ref Bitmap bmpImage)

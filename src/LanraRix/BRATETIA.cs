@@ -24,31 +24,36 @@ namespace LanraRix
             try
             {
                 BitmapData bitmapData = bmpImage.LockBits(new Rectangle(0, 0, bmpImage.Width, bmpImage.Height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
-                // GDI+ may pad each row to a multiple of 4 bytes. For example, a width of 401
-                // gives a stride of 404, so num is 3.
-                int num = bitmapData.Stride - bmpImage.Width;
-                if (num == 0)
+                try
                 {
-                    // Rows are contiguous only when there is no padding, so a single block copy is
-                    // correct only in that case.
-                    Marshal.Copy(RawImage, 0, bitmapData.Scan0, bmpImage.Width * bmpImage.Height);
-                }
-                else
-                {
-                    int num2 = 0;
-                    long num3 = bitmapData.Scan0.ToInt64();
-                    // Copies one row at a time. The destination advances by Stride, so the padding
-                    // bytes are skipped, and the source advances by Width, because the raw data
-                    // has no padding.
-                    for (int i = 0; i < bmpImage.Height; i++)
+                    // GDI+ may pad each row to a multiple of 4 bytes. For example, a width of 401
+                    // gives a stride of 404, so num is 3.
+                    int num = bitmapData.Stride - bmpImage.Width;
+                    if (num == 0)
                     {
-                        Marshal.Copy(RawImage, num2, new IntPtr(num3), bmpImage.Width);
-                        num3 += bitmapData.Stride;
-                        num2 += bmpImage.Width;
+                        // Rows are contiguous only when there is no padding, so a single block copy is
+                        // correct only in that case.
+                        Marshal.Copy(RawImage, 0, bitmapData.Scan0, bmpImage.Width * bmpImage.Height);
+                    }
+                    else
+                    {
+                        int num2 = 0;
+                        long num3 = bitmapData.Scan0.ToInt64();
+                        // Copies one row at a time. The destination advances by Stride, so the padding
+                        // bytes are skipped, and the source advances by Width, because the raw data
+                        // has no padding.
+                        for (int i = 0; i < bmpImage.Height; i++)
+                        {
+                            Marshal.Copy(RawImage, num2, new IntPtr(num3), bmpImage.Width);
+                            num3 += bitmapData.Stride;
+                            num2 += bmpImage.Width;
+                        }
                     }
                 }
-                // Skipped if a copy throws, since the exception goes straight to the catch.
-                bmpImage.UnlockBits(bitmapData);
+                finally
+                {
+                    bmpImage.UnlockBits(bitmapData);
+                }
             }
             catch (Exception ex)
             {
@@ -75,25 +80,31 @@ namespace LanraRix
         public static void BitmapToRawImage(Bitmap bmpImage, byte[] RawImage)
         {
             BitmapData bitmapData = bmpImage.LockBits(new Rectangle(0, 0, bmpImage.Width, bmpImage.Height), ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
-            // The same stride check as in the copy-in direction. Without it, padding bytes would
-            // land in the raw buffer and shift every later row.
-            int num = bitmapData.Stride - bmpImage.Width;
-            if (num == 0)
+            try
             {
-                Marshal.Copy(bitmapData.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
-            }
-            else
-            {
-                int num2 = 0;
-                long num3 = bitmapData.Scan0.ToInt64();
-                for (int i = 0; i < bmpImage.Height; i++)
+                // The same stride check as in the copy-in direction. Without it, padding bytes would
+                // land in the raw buffer and shift every later row.
+                int num = bitmapData.Stride - bmpImage.Width;
+                if (num == 0)
                 {
-                    Marshal.Copy(new IntPtr(num3), RawImage, num2, bmpImage.Width);
-                    num3 += bitmapData.Stride;
-                    num2 += bmpImage.Width;
+                    Marshal.Copy(bitmapData.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
+                }
+                else
+                {
+                    int num2 = 0;
+                    long num3 = bitmapData.Scan0.ToInt64();
+                    for (int i = 0; i < bmpImage.Height; i++)
+                    {
+                        Marshal.Copy(new IntPtr(num3), RawImage, num2, bmpImage.Width);
+                        num3 += bitmapData.Stride;
+                        num2 += bmpImage.Width;
+                    }
                 }
             }
-            bmpImage.UnlockBits(bitmapData);
+            finally
+            {
+                bmpImage.UnlockBits(bitmapData);
+            }
         }
 
         public static void SetGrayPalette(ref Bitmap bmpImage)
