@@ -34,7 +34,7 @@ namespace MELVENIX
             try
             {
                 ComputerInfo computerInfo = new ComputerInfo();
-                ulong value = ulong.Parse(computerInfo.AvailablePhysicalMemory.ToString());
+                ulong value = computerInfo.AvailablePhysicalMemory;
                 // Integer division from bytes to whole megabytes, rounding down. For example,
                 // 8589934592 bytes becomes "8192".
                 result = Convert.ToString((value / (1024uL * 1024uL)));

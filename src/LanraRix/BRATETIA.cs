@@ -27,9 +27,9 @@ namespace LanraRix
                 try
                 {
                     // GDI+ may pad each row to a multiple of 4 bytes. For example, a width of 401
-                    // gives a stride of 404, so num is 3.
-                    int num = bitmapData.Stride - bmpImage.Width;
-                    if (num == 0)
+                    // gives a stride of 404, so padBytes is 3.
+                    int padBytes = bitmapData.Stride - bmpImage.Width;
+                    if (padBytes == 0)
                     {
                         // Rows are contiguous only when there is no padding, so a single block copy is
                         // correct only in that case.
@@ -37,16 +37,16 @@ namespace LanraRix
                     }
                     else
                     {
-                        int num2 = 0;
-                        long num3 = bitmapData.Scan0.ToInt64();
+                        int imgPos = 0;
+                        long bmpPos = bitmapData.Scan0.ToInt64();
                         // Copies one row at a time. The destination advances by Stride, so the padding
                         // bytes are skipped, and the source advances by Width, because the raw data
                         // has no padding.
                         for (int i = 0; i < bmpImage.Height; i++)
                         {
-                            Marshal.Copy(RawImage, num2, new IntPtr(num3), bmpImage.Width);
-                            num3 += bitmapData.Stride;
-                            num2 += bmpImage.Width;
+                            Marshal.Copy(RawImage, imgPos, new IntPtr(bmpPos), bmpImage.Width);
+                            bmpPos += bitmapData.Stride;
+                            imgPos += bmpImage.Width;
                         }
                     }
                 }
@@ -84,20 +84,20 @@ namespace LanraRix
             {
                 // The same stride check as in the copy-in direction. Without it, padding bytes would
                 // land in the raw buffer and shift every later row.
-                int num = bitmapData.Stride - bmpImage.Width;
-                if (num == 0)
+                int padBytes = bitmapData.Stride - bmpImage.Width;
+                if (padBytes == 0)
                 {
                     Marshal.Copy(bitmapData.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
                 }
                 else
                 {
-                    int num2 = 0;
-                    long num3 = bitmapData.Scan0.ToInt64();
+                    int imgPos = 0;
+                    long bmpPos = bitmapData.Scan0.ToInt64();
                     for (int i = 0; i < bmpImage.Height; i++)
                     {
-                        Marshal.Copy(new IntPtr(num3), RawImage, num2, bmpImage.Width);
-                        num3 += bitmapData.Stride;
-                        num2 += bmpImage.Width;
+                        Marshal.Copy(new IntPtr(bmpPos), RawImage, imgPos, bmpImage.Width);
+                        bmpPos += bitmapData.Stride;
+                        imgPos += bmpImage.Width;
                     }
                 }
             }
@@ -116,8 +116,7 @@ namespace LanraRix
             // entries, so i stays within 0..255.
             for (int i = 0; i < palette.Entries.Length; i++)
             {
-                ref Color reference = ref palette.Entries[i];
-                reference = Color.FromArgb(i, i, i);
+                palette.Entries[i] = Color.FromArgb(i, i, i);
             }
             bmpImage.Palette = palette;
         }
@@ -212,8 +211,8 @@ namespace LanraRix
         /// </summary>
         public static bool IsSingleFinger(uint ScanObjID)
         {
-            uint num = GBMSAPI_NET_Defines.GBMSAPI_NET_DeviceCharacteristicsDefines.GBMSAPI_NET_ScanObjectsUtilities.GBMSAPI_NET_GetTypeFromObject(ScanObjID);
-            if (num == 1 || num == 2)
+            uint scanObjType = GBMSAPI_NET_Defines.GBMSAPI_NET_DeviceCharacteristicsDefines.GBMSAPI_NET_ScanObjectsUtilities.GBMSAPI_NET_GetTypeFromObject(ScanObjID);
+            if (scanObjType == 1 || scanObjType == 2)
             {
                 return true;
             }
