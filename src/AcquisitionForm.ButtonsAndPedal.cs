@@ -323,7 +323,7 @@ namespace MELVENIX
 				return;
 			}
 			Contrast = GBCompositeContrast;
-			thresholdProgressBarContrast.SetValue((int)Contrast);
+			thresholdProgressBarContrast.SetValue(Contrast);
 			pboxImage.Refresh();
 		}
 

@@ -100,7 +100,7 @@ namespace MELVENIX
                 // acquisition, device or resolution setting.
                 uint SegmentOptions = 0;
 
-                if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.RemoveHaloLatent))
+                if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RemoveHaloLatent))
                 {
                     // The latent option picks one of two cleanup modes depending on scanner
                     // generation; the two are never combined.
@@ -115,7 +115,7 @@ namespace MELVENIX
 
                     // Finger segments are deleted only for palms that are not upper palms, and
                     // only when latent segmentation is on.
-                    if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint) BRATETIA.AcquisitionOption.DeletePalmFingerSegments) &&
+                    if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DeletePalmFingerSegments) &&
                         BRATETIA.IsPalm(ScannedObject.ScannedObjectID) &&
                         !BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID))
                     {
@@ -128,7 +128,7 @@ namespace MELVENIX
                     SegmentOptions |= NW_GBFINIMG_SEGMENTATION_OPTIONS.NW_GBFINIMG_1000DPI_PRINT_IMAGE_PROCESSING;
                 }
 
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.PalmPrintQualityCalculation))
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.PalmPrintQualityCalculation))
                 {
                     SegmentOptions |= NW_GBFINIMG_SEGMENTATION_OPTIONS.NW_GBFINIMG_PALM_PRINT_IMAGE_QUALITY_CALCULATION;
                 }
@@ -217,7 +217,7 @@ namespace MELVENIX
 
                     // Automatic clearing runs only for rolled objects with the option enabled.
                     // Otherwise the user is pointed to the bounding box menu to do it by hand.
-                    if (BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.AutoClearOutsideRoll))
+                    if (BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AutoClearOutsideRoll))
                     {
                         ClearOutsideBoundingBox();
                         PostProcessDiag &= ~8u;
@@ -230,7 +230,7 @@ namespace MELVENIX
 
                 // SegmData is not cleared here, so it must already hold at least one entry for a
                 // joint capture.
-                if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.Segmentation))
+                if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                 {
                     SegmData[0].Found = true;
                     SegmData[0].FingerCenterX = (int)OutputStruct.Segment_List[0].FingerCenterX;
@@ -245,7 +245,7 @@ namespace MELVENIX
                 }
 
                 // set quality
-                ScannedObject.GBQuality = (int)OutputStruct.Segment_List[0].SegmQuality.quality;
+                ScannedObject.GBQuality = OutputStruct.Segment_List[0].SegmQuality.quality;
         
                 if (BRATETIA.IsPalm(ScannedObject.ScannedObjectID) ||
                     BRATETIA.IsRolledThenar(ScannedObject.ScannedObjectID) ||
@@ -253,7 +253,7 @@ namespace MELVENIX
                 {
                    // Palm-like objects without quality computation get GBQuality -1. NFIQQuality
                    // is left unchanged in that case.
-                   if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.PalmPrintQualityCalculation))
+                   if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.PalmPrintQualityCalculation))
                         ScannedObject.NFIQQuality = GBQualityToNFIQ(ScannedObject.GBQuality);
                    else
                        ScannedObject.GBQuality = -1;
@@ -264,7 +264,7 @@ namespace MELVENIX
                 // the per-segment completeness check below.
                 if (BRATETIA.IsLowerPalm(ScannedObject.ScannedObjectID) && PalmCompletenessSupported)
                 {
-                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.DetectIncompletePattern) &&
+                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern) &&
                         PalmCompleteness < MSGUIRef.CfgData.LowerPalmCompletenessThreshold2)
                     {
                         IncompletePatternDetected = true;
@@ -273,13 +273,13 @@ namespace MELVENIX
                 }
                 else
                 {
-                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.DetectIncompletePattern) &&
+                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern) &&
                         OutputStruct.Segment_List[0].PatternCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                     {
                         IncompletePatternDetected = true;
                         PostProcessDiag |= ActJointAnalysisDiagnosticDefines.ACTDIAG_PATTERN_TOO_SMALL;
 
-                        if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.Segmentation))
+                        if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                             SegmData[0].IncompletePatternDetected = true;
                     }
 
@@ -297,7 +297,7 @@ namespace MELVENIX
                 if ((!BRATETIA.IsPalm(ScannedObject.ScannedObjectID) &&
                     !BRATETIA.IsRolledThenar(ScannedObject.ScannedObjectID) &&
                     !BRATETIA.IsRolledHypothenar(ScannedObject.ScannedObjectID)) ||
-                    BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.PalmPrintQualityCalculation))
+                    BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.PalmPrintQualityCalculation))
                 {
                     // A writer's palm skips the validity check when segmentation reported a hand
                     // mix or an ambiguous slap.
@@ -305,13 +305,13 @@ namespace MELVENIX
                           (!OutputStruct.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_LEFT_RIGHT_HAND_MIX &&
                         !OutputStruct.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_AMBIGUOUS_SLAP))
                     {
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.DetectInvalidPattern) &&
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectInvalidPattern) &&
                             OutputStruct.Segment_List[0].PatternValidity < MSGUIRef.CfgData.PatternValidityThreshold)
                         {
                             InvalidPatternDetected = true;
                             PostProcessDiag |= ActJointAnalysisDiagnosticDefines.ACTDIAG_NO_PATTERN;
 
-                            if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.Segmentation))
+                            if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                                 SegmData[0].InvalidPatternDetected = true;
                         }
                     }
@@ -331,13 +331,13 @@ namespace MELVENIX
 
                 // Math.Abs makes tilt in either direction count. A value exactly equal to the
                 // threshold passes.
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.DetectInclination) &&
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectInclination) &&
                     Math.Abs(OutputStruct.Segment_List[0].Inclination) > InclinationThreshold)
                 {
                     InclinationDetected = true;
                     PostProcessDiag |= ActJointAnalysisDiagnosticDefines.ACTDIAG_INCLINATED;
 
-                    if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint)BRATETIA.AcquisitionOption.Segmentation))
+                    if (BRATETIA.IsJoint(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                         SegmData[0].InclinationDetected = true;
                 }
                 
@@ -351,7 +351,7 @@ namespace MELVENIX
 
                 // Interdigital area search runs last, after all diagnostics for the lower palm are
                 // set.
-                if (BRATETIA.IsLowerPalm(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, (uint) BRATETIA.AcquisitionOption.Segmentation))
+                if (BRATETIA.IsLowerPalm(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                 {
                     FindInterdigitalArea();
                     pboxImage.Refresh();
@@ -465,7 +465,7 @@ namespace MELVENIX
                     SegmData[i].FingerID == "99" || SegmData[i].FingerID == "98")
                     continue;
 
-                if (!SegmData[i].Found && BRATETIA.CheckMask(MSGUIRef.SessionOptions, (uint)BRATETIA.SessionOption.AskUnavailabilityReason) &&
+                if (!SegmData[i].Found && BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.AskUnavailabilityReason) &&
                     (SegmData[i].UnavailabilityReason == -1))
                 {
                     return false;
@@ -568,7 +568,7 @@ namespace MELVENIX
         {
             FillImage(FramePtr, (int) ImageSizeX, (int) ImageSizeY, 
                 SegmData[0].BoundingBox.RealRect.Left, SegmData[0].BoundingBox.RealRect.Top, SegmData[0].BoundingBox.RealRect.Right, SegmData[0].BoundingBox.RealRect.Bottom, 
-                (byte) 255);
+                255);
 
             BRATETIA.CopyRawImageIntoBitmap(FramePtr, ref bmpImage);
             pboxImage.Refresh();

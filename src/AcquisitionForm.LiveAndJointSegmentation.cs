@@ -145,7 +145,7 @@ namespace MELVENIX
 		            
                 GBFINIMG_NET_WRAPPER.NW_GBFINIMG_InputData newSegmInputData =
                     new GBFINIMG_NET_WRAPPER.NW_GBFINIMG_InputData(FramePtr, ImageSizeX, ImageSizeY, ImageType,
-                    (List<GBFINIMG_NET_WRAPPER.NW_GBFINIMG_SEGMENT_IMAGE_EXTERNAL_INFO>)null, Options,
+                    null, Options,
                     (uint)MaxSegmWidth, (uint)MaxSegmHeight);
                 this.Segmentator.InputToSet = newSegmInputData;
                 NewSegmData = Segmentator.OutputAfterProcess;

@@ -156,7 +156,7 @@ namespace MELVENIX
                             DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                             if (LCDPresent == true)
                             {
-                                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)31, (byte)0);
+                                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(31, 0);
                             }
                             RetVal = false;
                         }
@@ -206,7 +206,7 @@ namespace MELVENIX
                         AddMessageToList(MSGUIRef.GetLocalizedString("Msg_Manual_Segm_Info"), "Info.bmp");
                         if (LCDPresent == true)
                         {
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)29, (byte)0);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(29, 0);
                             GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetSegmentationOnStopScreen(0, 0, 0, 0);
                         }
                         btnRepeat.Focus();
@@ -238,7 +238,7 @@ namespace MELVENIX
                         DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                         if (LCDPresent == true)
                         {
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)31, (byte)0);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(31, 0);
                         }
                         RetVal = false;
                     }
@@ -250,7 +250,7 @@ namespace MELVENIX
                         DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                         if (LCDPresent == true)
                         {
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)31, (byte)0);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(31, 0);
                         }
                         RetVal = false;
                     }
@@ -337,7 +337,7 @@ namespace MELVENIX
                 DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Success"), false);
                 if (LCDPresent == true)
                 {
-                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)19, (byte)0);
+                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(19, 0);
                 }
                 if (LCDPresent == true)
                 {
@@ -355,7 +355,7 @@ namespace MELVENIX
                     DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Check_Result"), false);
                     if (LCDPresent == true)
                     {
-                        GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)68, (byte)0);
+                        GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(68, 0);
                     }
                 }
                 if (LCDPresent == true)
@@ -379,7 +379,7 @@ namespace MELVENIX
             int MaxHeight = panImageSpace.Height - 2;
             // A zero ImageSizeY makes the ratio infinite or NaN, which Convert.ToInt32 cannot turn
             // into an int.
-            double AspectRatio = (double)ImageSizeX / (double)ImageSizeY;
+            double AspectRatio = (double)ImageSizeX / ImageSizeY;
             if (AspectRatio > 1)
             {
                 ViewWidth = MaxWidth;
@@ -402,7 +402,7 @@ namespace MELVENIX
             }
             panImage.Width = ViewWidth;
             panImage.Height = ViewHeight;
-            ViewScaleFactor = (double)ImageSizeX / (double)ViewWidth;
+            ViewScaleFactor = (double)ImageSizeX / ViewWidth;
             panImage.Left = (panImageSpace.Width / 2) - (panImage.Width / 2) - 1;
             panImage.Top = (panImageSpace.Height / 2) - (panImage.Height / 2) - 1;
         }
@@ -509,7 +509,7 @@ namespace MELVENIX
             DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Saving_Image"), false);
             if (LCDPresent == true)
             {
-                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)70, (byte)0);
+                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(70, 0);
             }
             ScanResult = 0;
         }
@@ -522,7 +522,7 @@ namespace MELVENIX
             Application.DoEvents();
             if (LCDPresent == true)
             {
-                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)69, (byte)0);
+                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(69, 0);
             }
             if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x4))
             {

@@ -295,7 +295,7 @@ namespace MELVENIX
                         SegmData[Index].BoundingBox.Visible = true;
 
                         SegmData[Index].bmpImage = BRATETIA.RawImageToBitmap(OutputData.Segment_List[row].SegmentImagePtr,
-                            (int)MaxWidth, (int)MaxHeight);
+                            MaxWidth, MaxHeight);
                         // Segment images arrive at the maximum segment size. A smaller configured
                         // size is cut from the top, centred horizontally. For example, MaxWidth
                         // 800 and ImageSizeX 500 give X = 400 - 250 = 150.
@@ -303,9 +303,9 @@ namespace MELVENIX
                         {
                             Rectangle CropRect = new Rectangle();
                             CropRect.Y = 0;
-                            CropRect.X = (int)MaxWidth / 2 - (int)MSGUIRef.SegmCfgData[Index].ImageSizeX / 2;
-                            CropRect.Width = (int)MSGUIRef.SegmCfgData[Index].ImageSizeX;
-                            CropRect.Height = (int)MSGUIRef.SegmCfgData[Index].ImageSizeY;
+                            CropRect.X = MaxWidth / 2 - MSGUIRef.SegmCfgData[Index].ImageSizeX / 2;
+                            CropRect.Width = MSGUIRef.SegmCfgData[Index].ImageSizeX;
+                            CropRect.Height = MSGUIRef.SegmCfgData[Index].ImageSizeY;
 
                             Bitmap bmpFullSegment = SegmData[Index].bmpImage;
                             SegmData[Index].bmpImage = SegmData[Index].bmpImage.Clone(CropRect, PixelFormat.Format8bppIndexed);
@@ -314,8 +314,8 @@ namespace MELVENIX
 
                         System.Collections.Generic.List<LFS_NET_WRAPPER.NW_LFS_MINUTIA> MinutiaList;
 
-                        int NFIQQuality = GetNFIQQuality(OutputData.Segment_List[row].SegmentImagePtr, (int)MaxWidth,
-                            (int)MaxHeight, out MinutiaList);
+                        int NFIQQuality = GetNFIQQuality(OutputData.Segment_List[row].SegmentImagePtr, MaxWidth,
+                            MaxHeight, out MinutiaList);
 
                         // Qualities are stored unless options 1, 16777216 and 1024 are all set.
                         if (!BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1u) ||

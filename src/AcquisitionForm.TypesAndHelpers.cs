@@ -214,7 +214,7 @@ namespace MELVENIX
                     // The display's main limit is the green boundary, so which threshold is passed
                     // as the main limit and which as the middle one swaps between the two
                     // branches.
-                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetQualityLimitOnStopScreen((byte)ScannedObject.QualityThreshold1, (byte)3);
+                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetQualityLimitOnStopScreen((byte)ScannedObject.QualityThreshold1, 3);
                     if (LCDMidLimitSupported)
                     {
                         GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetQualityIntermediateLimitOnStopScreen((byte)ScannedObject.QualityThreshold2);
@@ -250,7 +250,7 @@ namespace MELVENIX
 
                 if (LCDPresent)
                 {
-                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetQualityLimitOnStopScreen((byte)ScannedObject.QualityThreshold2, (byte)2);
+                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetQualityLimitOnStopScreen((byte)ScannedObject.QualityThreshold2, 2);
                     if (LCDMidLimitSupported)
                     {
                         GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetQualityIntermediateLimitOnStopScreen((byte)ScannedObject.QualityThreshold1);
@@ -300,7 +300,7 @@ namespace MELVENIX
             }
             if (LCDPresent)
             {
-                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetArtefactLimitOnStopScreen(MSGUIRef.CfgData.ArtefactsThreshold1, (byte)3);
+                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetArtefactLimitOnStopScreen(MSGUIRef.CfgData.ArtefactsThreshold1, 3);
                 if (LCDMidLimitSupported)
                 {
                     GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetArtefactIntermediateLimitOnStopScreen(MSGUIRef.CfgData.ArtefactsThreshold2);
@@ -660,7 +660,7 @@ namespace MELVENIX
                     DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Bounding_Boxes_Out_Light"), true);
                 }
                 if (LCDPresent) {
-                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)30, (byte)0);
+                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(30, 0);
                 }
             }
             return RetValue;
@@ -717,7 +717,7 @@ namespace MELVENIX
                 DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Bounding_Boxes_Overlap"), true);
                 if (LCDPresent)
                 {
-                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)30, (byte)0);
+                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(30, 0);
                 }
                 return false;
             }
