@@ -51,10 +51,9 @@ namespace MELVENIX
 			// Roll preview options
 			if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID))
 			{
-				// The raw 32768 is tested against AcquisitionOptions directly. When that bit is
-				// set and the scanner also supports scanning acceleration, the roll has no
+				// When NoRollPreview is set and the scanner also supports scanning acceleration, the roll has no
 				// preview, and the other roll preview messages are skipped.
-				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 32768) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION))
+				if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.NoRollPreview) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION))
 				{	
 					listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_No_Roll_Preview"), "Info.bmp");
 				}
@@ -160,11 +159,11 @@ namespace MELVENIX
 
 				// Only the values 2 and 3 produce a message. Any other AdaptiveRollDir value lists
 				// nothing about direction.
-				if(MSGUIRef.AdaptiveRollDir == 2)
+				if(MSGUIRef.AdaptiveRollDir == BRATETIA.AdaptiveRollDirection.ToLeft)
 				{
 					listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Roll_Direction_Forced_To_LEFT"), "Info.bmp");
 				}
-				else if(MSGUIRef.AdaptiveRollDir == 3)
+				else if(MSGUIRef.AdaptiveRollDir == BRATETIA.AdaptiveRollDirection.ToRight)
 				{
 					listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Roll_Direction_Forced_To_RIGHT"), "Info.bmp");
 				}
@@ -643,7 +642,7 @@ namespace MELVENIX
 			{
 				// The contrast limits go to the LCD unless dry finger enhancement is supported and
 				// FingerContactEvalMode equals 1.
-				if(!MSGUIRef.DryFingerImageEnhancementSupported || MSGUIRef.FingerContactEvalMode != 1)
+				if(!MSGUIRef.DryFingerImageEnhancementSupported || MSGUIRef.FingerContactEvalMode != BRATETIA.FingerContactEvaluationMode.DryWetWarning)
 				{
 				
 					GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetContrastLimitOnStopScreen((byte)ScannedObject.ContrastThreshold2);

@@ -56,7 +56,7 @@ namespace MELVENIX
 			// the operator cancels the confirmation.
 			btnSkip.Enabled = false;
 			// 2: automatic skip session option
-			if (BRATETIA.CheckMask(MSGUIRef.SessionOptions, 2u))
+			if (BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.AskUnavailabilityReason))
 			{
 				if (BRATETIA.IsSlap(ScannedObject.ScannedObjectID) || BRATETIA.IsJoint(ScannedObject.ScannedObjectID) || BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID))
 				{
@@ -82,7 +82,7 @@ namespace MELVENIX
 					return;
 				}
 			}
-			ScanResult = 2;  // skip
+			ScanResult = BRATETIA.ReturnCodes.Ret_SkipImage;  // skip
 		}
 
 		private void btnBreak_Click(object sender, EventArgs e)
@@ -105,7 +105,7 @@ namespace MELVENIX
 				btnBreak.Enabled = true;
 				return;
 			}
-			ScanResult = 3;  // user break
+			ScanResult = BRATETIA.ReturnCodes.Ret_BreakSequence;  // user break
 		}
 
 		private void btnBack_Click(Object sender, EventArgs e)
@@ -119,7 +119,7 @@ namespace MELVENIX
                 btnBack.Enabled = true;
                 return;
             }
-			ScanResult = 5;  // back
+			ScanResult = BRATETIA.ReturnCodes.Ret_GoBack;  // back
 		}
 
 		private void AcquisitionForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -210,7 +210,7 @@ namespace MELVENIX
                 // Lets the red label paint before the beep.
                 Application.DoEvents();
 				// 4: alarm as beep acquisition option
-				if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 4u))
+				if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Sound))
 				{
 					if (SoundPresent)
 					{
@@ -319,7 +319,7 @@ namespace MELVENIX
 			if (GBResult != 0)
 			{
 				MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_ROLL_GetCompositeImageInfo", GBResult), GBResult);
-				ScanResult = 1;  // error
+				ScanResult = BRATETIA.ReturnCodes.Ret_Failure;  // error
 				return;
 			}
 			Contrast = GBCompositeContrast;
@@ -344,7 +344,7 @@ namespace MELVENIX
 					if (GBResult != 0)
 					{
 						MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_ConvertImageFrom1000to500DPI", GBResult), GBResult);
-						ScanResult = 1;  // error
+						ScanResult = BRATETIA.ReturnCodes.Ret_Failure;  // error
 						return 255;
 					}
 					InputData.Width = SizeX / 2;
@@ -431,12 +431,12 @@ namespace MELVENIX
 					Top = SegmData[RealIndex].BoundingBox.RealRect.Top;
 					Right = SegmData[RealIndex].BoundingBox.RealRect.Right;
 					Bottom = SegmData[RealIndex].BoundingBox.RealRect.Bottom;
-					if (QualityAlgorithmID == 1)
+					if (QualityAlgorithmID == BRATETIA.QualityAlgorithms.NFIQAlgorithm)
 					{
 						// NFIQ
 						FingerprintQuality = SegmData[RealIndex].NFIQQuality;
 					}
-					else if (QualityAlgorithmID == 2)
+					else if (QualityAlgorithmID == BRATETIA.QualityAlgorithms.GBAlgorithm)
 					{
 						FingerprintQuality = SegmData[RealIndex].GBQuality;
 					}
@@ -523,7 +523,7 @@ namespace MELVENIX
 			if (GBResult != 0)
 			{
 				MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_CheckPedalState", GBResult), GBResult);
-				ScanResult = 1;  // error
+				ScanResult = BRATETIA.ReturnCodes.Ret_Failure;  // error
 				return false;
 			}
 			// Slap mode: releasing the pedal clears the message and stops listening; holding it
@@ -610,7 +610,7 @@ namespace MELVENIX
 			if (GBResult != 0)
 			{
 				MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_VUI_LCD_GetPressedButton", GBResult), GBResult);
-				ScanResult = 1;  // error
+				ScanResult = BRATETIA.ReturnCodes.Ret_Failure;  // error
 				return false;
 			}
 			// 24: accept button pressed

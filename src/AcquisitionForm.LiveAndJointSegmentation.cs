@@ -277,9 +277,9 @@ namespace MELVENIX
 			            segmQualitySufficient = false;
 		            }
 
-		            // Bit 128 of the acquisition options turns on the pattern completeness check.
+		            // The DetectIncompletePattern option turns on the pattern completeness check.
 		            // Without it, only the quality check can fail a segment.
-		            if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 128u))
+		            if(BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern))
 		            {
 			            if((Int64)(UInt64)NewSegmData.Segment_List[i].PatternCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
 			            {
@@ -366,7 +366,7 @@ namespace MELVENIX
             if (retCode != 0)
             {
                 MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_EnableDrySkinImgEnhance", retCode), retCode);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 return false;
             }
             return true;
@@ -417,7 +417,7 @@ namespace MELVENIX
                         SegmData[it].BoundingBox.Visible = true;
                         // Here an incomplete joint pattern only flags the slot and sets bit 2. It
                         // does not make the method fail.
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 128u))
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern))
                         {
                             if (leftCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                             {
@@ -443,7 +443,7 @@ namespace MELVENIX
                     SegmData[it].BoundingBox.RealRect.Height = rightB - rightY;
                     RealToViewRect(SegmData[it].BoundingBox.RealRect, ref SegmData[it].BoundingBox.ViewRect);
                     SegmData[it].BoundingBox.Visible = true;
-                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 128u))
+                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern))
                     {
                         if (rightCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                         {
@@ -526,7 +526,7 @@ namespace MELVENIX
             catch (Exception ex)
             {
                 MSGUIRef.SetError(ex.Message + " in FindInterdigitalArea", 0);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 return;
             }
             BRATETIA.CopyRawImageRegionIntoRawImage(FramePtr, (int)ImageSizeX, (int)ImageSizeY,
@@ -556,7 +556,7 @@ namespace MELVENIX
                 }
             }
 
-            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 128u))
+            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern))
             {
                 if (InterdigCompletness < MSGUIRef.CfgData.InterdigitalCompletenessThreshold)
                 {
@@ -620,7 +620,7 @@ namespace MELVENIX
             catch (Exception ex)
             {
                 MSGUIRef.SetError(ex.Message + " in FindFingerPhalangesArea", 0);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 return;
             }
             BRATETIA.CopyRawImageRegionIntoRawImage(FramePtr, (int)ImageSizeX, (int)ImageSizeY,
@@ -629,7 +629,7 @@ namespace MELVENIX
             SegmData[index].GBQuality = QualityMap;
             SegmData[index].NFIQQuality = GBQualityToNFIQ(QualityMap);
 
-            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 128u))
+            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern))
             {
                 // Phalanges use their own completeness threshold, separate from the finger and
                 // interdigital thresholds.

@@ -53,11 +53,11 @@ namespace MELVENIX
                     MSGUIRef.AddSequenceCheckItem(BRATETIA.ScannedObjectIDToAN2KFingerID(ScannedObject.ScannedObjectID), ScannedObject.ScannedObjectID, MinutiaArray);
                 }
             }
-            // Slaps and upper palms are judged per segment, and only when option bit 0x1 is set.
-            // With that bit clear, this branch checks nothing beyond the diagnostics above.
+            // Slaps and upper palms are judged per segment, and only with the Segmentation option.
+            // Without it, this branch checks nothing beyond the diagnostics above.
             if ((BRATETIA.IsSlap(ScannedObject.ScannedObjectID)) || (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID)))
             {
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x1))
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                 {
                     if (SegmentationResult)
                     {
@@ -151,7 +151,7 @@ namespace MELVENIX
                         {
                             RetVal = false;
                         }
-                        if ((BRATETIA.CheckMask(MSGUIRef.SessionOptions, 0x1)) && (SequenceCheckResult == false))
+                        if ((BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.SequenceCheck)) && (SequenceCheckResult == false))
                         {
                             DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                             if (LCDPresent == true)
@@ -217,9 +217,9 @@ namespace MELVENIX
             else
             {
                 // Palms and rolled thenar or hypothenar areas get the whole-image quality check
-                // only when acquisition option bit 0x00002000 is set. Single fingers always get
+                // only with the PalmPrintQualityCalculation option. Single fingers always get
                 // it.
-                if ((BRATETIA.IsSingleFinger(ScannedObject.ScannedObjectID)) || (((BRATETIA.IsPalm(ScannedObject.ScannedObjectID) || (BRATETIA.IsRolledThenar(ScannedObject.ScannedObjectID) || (BRATETIA.IsRolledHypothenar(ScannedObject.ScannedObjectID)))) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x00002000)))))
+                if ((BRATETIA.IsSingleFinger(ScannedObject.ScannedObjectID)) || (((BRATETIA.IsPalm(ScannedObject.ScannedObjectID) || (BRATETIA.IsRolledThenar(ScannedObject.ScannedObjectID) || (BRATETIA.IsRolledHypothenar(ScannedObject.ScannedObjectID)))) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.PalmPrintQualityCalculation)))))
                 {
                     if (EvalIAIFSQuality() == false)
                     {
@@ -233,7 +233,7 @@ namespace MELVENIX
                 // Rolled tips are left out of the sequence check.
                 if ((BRATETIA.IsRolled(ScannedObject.ScannedObjectID)) && (BRATETIA.IsSingleFinger(ScannedObject.ScannedObjectID)) && (BRATETIA.IsRolledTip(ScannedObject.ScannedObjectID) == false))
                 {
-                    if ((BRATETIA.CheckMask(MSGUIRef.SessionOptions, 0x1)) && (CheckSequence(BRATETIA.ScannedObjectIDToAN2KFingerID(ScannedObject.ScannedObjectID), MinutiaArray) == false))
+                    if ((BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.SequenceCheck)) && (CheckSequence(BRATETIA.ScannedObjectIDToAN2KFingerID(ScannedObject.ScannedObjectID), MinutiaArray) == false))
                     {
                         DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                         if (LCDPresent == true)
@@ -245,7 +245,7 @@ namespace MELVENIX
                 }
                 if (BRATETIA.IsLowerPalm(ScannedObject.ScannedObjectID))
                 {
-                    if ((BRATETIA.CheckMask(MSGUIRef.SessionOptions, 0x1)) && (SequenceCheckResult == false))
+                    if ((BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.SequenceCheck)) && (SequenceCheckResult == false))
                     {
                         DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                         if (LCDPresent == true)
@@ -439,7 +439,7 @@ namespace MELVENIX
             if (res != 0)
             {
                 MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_StopAcquisition", res), res);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 return;
             }
             if (LedPresent == true)
@@ -451,10 +451,10 @@ namespace MELVENIX
         private void btnStop_Click(object sender, EventArgs e)
         {
             btnStop.Enabled = false;
-            // With option bit 0x00000800 set, Stop during a rolled preview only ends the preview.
+            // With RollPreviewManualStop set, Stop during a rolled preview only ends the preview.
             // On success the button comes back and scanning goes on. Return code 31 falls through
             // to a full stop, and any other code is reported as an error.
-            if ((BRATETIA.IsRolled(ScannedObject.ScannedObjectID)) && (PreviewPhase == true) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x00000800)))
+            if ((BRATETIA.IsRolled(ScannedObject.ScannedObjectID)) && (PreviewPhase == true) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RollPreviewManualStop)))
             {
                 int res;
                 res = GBMSAPI_NET_ScanningRoutines.GBMSAPI_NET_ROLL_StopPreview();
@@ -466,7 +466,7 @@ namespace MELVENIX
                 if (res != 31)
                 {
                     MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_ROLL_StopPreview", res), res);
-                    ScanResult = 1;
+                    ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                     return;
                 }
             }
@@ -480,7 +480,7 @@ namespace MELVENIX
             {
                 // When the session option requires it and some segments are missing, the operator
                 // must give reasons. Cancelling enables btnAccept again and leaves the image unsaved.
-                if ((BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x1)) && (BRATETIA.CheckMask(MSGUIRef.SessionOptions, 0x2)) && (AreSegmentsAllFound() == false) && (AskUnavailabilityReason() == false))
+                if ((BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation)) && (BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.AskUnavailabilityReason)) && (AreSegmentsAllFound() == false) && (AskUnavailabilityReason() == false))
                 {
                     btnAccept.Enabled = true;
                     return;
@@ -488,7 +488,7 @@ namespace MELVENIX
             }
             if ((BRATETIA.IsSlap(ScannedObject.ScannedObjectID)) || (BRATETIA.IsJoint(ScannedObject.ScannedObjectID)) || (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID)))
             {
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x1))
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                 {
                     // Box positions are cut before the image is cropped to the clipping rectangle,
                     // so the cut uses coordinates in the uncropped image.
@@ -502,7 +502,7 @@ namespace MELVENIX
                 bmpImage = bmpImage.Clone(ClippingRect.RealRect, PixelFormat.Format8bppIndexed);
                 bmpFullImage.Dispose();
             }
-            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x4))
+            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Sound))
             {
                 DSBeep(800, 300);
             }
@@ -511,7 +511,7 @@ namespace MELVENIX
             {
                 GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(70, 0);
             }
-            ScanResult = 0;
+            ScanResult = BRATETIA.ReturnCodes.Ret_Success;
         }
 
         private void btnRepeat_Click(object sender, EventArgs e)
@@ -524,7 +524,7 @@ namespace MELVENIX
             {
                 GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(69, 0);
             }
-            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x4))
+            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Sound))
             {
                 DSBeep(650, 200);
             }
@@ -556,7 +556,7 @@ namespace MELVENIX
                 }
                 if ((BRATETIA.IsSlap(ScannedObject.ScannedObjectID)) || (BRATETIA.IsJoint(ScannedObject.ScannedObjectID)) || (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID)))
                 {
-                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x1))
+                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                     {
                         SegmMenuPoint = e.Location;
                         BuildSegmMenu();
@@ -645,10 +645,10 @@ namespace MELVENIX
             if (CurrRect != null)
             {
                 // Releasing a box re-runs CheckResult so that the position and overlap checks
-                // reflect the edit. Only segmented objects do this, and only with option bit 0x1.
+                // reflect the edit. Only segmented objects do this, and only with the Segmentation option.
                 if ((BRATETIA.IsSlap(ScannedObject.ScannedObjectID)) || (BRATETIA.IsJoint(ScannedObject.ScannedObjectID)) || (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID)))
                 {
-                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x1))
+                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation))
                     {
                         CheckResult();
                     }
@@ -704,7 +704,7 @@ namespace MELVENIX
                         DrawShadowedText(g, SegmData[i].FingerText, SegmData[i].BoundingBox.ViewRect);
                         // Quality algorithm 1 shows the NFIQ value and any other setting shows the
                         // GB value. A value of 0 is not drawn.
-                        if (MSGUIRef.CfgData.QualityAlgorithm == 1)
+                        if (MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.QualityAlgorithms.NFIQAlgorithm)
                         {
                             if (SegmData[i].NFIQQuality != 0)
                             {
@@ -731,9 +731,9 @@ namespace MELVENIX
                     }
                 }
                 SegmPen.Dispose();
-                // The marker frame is drawn for rolled objects unless option bit 0x00010000 is
+                // The marker frame is drawn for rolled objects unless NoArtefactsDisplay is
                 // set.
-                if ((BRATETIA.IsRolled(ScannedObject.ScannedObjectID)) && (MarkerFrame != null) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 0x00010000) == false))
+                if ((BRATETIA.IsRolled(ScannedObject.ScannedObjectID)) && (MarkerFrame != null) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.NoArtefactsDisplay) == false))
                 {
                     DrawMarkerFrame(g);
                 }
@@ -741,7 +741,7 @@ namespace MELVENIX
             catch (Exception ex)
             {
                 MSGUIRef.SetError(ex.Message + " in pboxImage_Paint", 0);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 Acquiring = false;
             }
         }

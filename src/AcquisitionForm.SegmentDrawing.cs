@@ -253,7 +253,7 @@ namespace MELVENIX
                 this.SegmData[Index].QualityColor = Color.Silver;
                 Result = true;
             }
-            else if (MSGUIRef.CfgData.QualityAlgorithm == 1)    /// NFIQ
+            else if (MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.QualityAlgorithms.NFIQAlgorithm)    /// NFIQ
             {
                 if (this.SegmData[Index].NFIQQuality <= Threshold1)
                 {
@@ -318,7 +318,7 @@ namespace MELVENIX
 
                 // Algorithm 1 gets a narrower box than the other algorithm. The box is always 20
                 // pixels high.
-                if (MSGUIRef.CfgData.QualityAlgorithm == 1)
+                if (MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.QualityAlgorithms.NFIQAlgorithm)
                 {
                     QualityWidth = 20;
                 }

@@ -95,9 +95,9 @@ namespace MELVENIX
 
                 // Set standard segmentation options
                 uint Options = 0;
-                // Option 32 enables enhancement, and the filter chosen depends on whether the
+                // RemoveHaloLatent enables enhancement, and the filter chosen depends on whether the
                 // scanner is an old model.
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 32u))
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RemoveHaloLatent))
                 {
                     // Select appropriate enhancement filter
                     if (BRATETIA.IsOldScanner(MSGUIRef.DeviceID))
@@ -106,7 +106,7 @@ namespace MELVENIX
                         Options |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_SEGMENTATION_OPTIONS.NW_GBFINIMG_HALO_LATENT_ELIMINATION;
                 }
 
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 512u))
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RotateFinger))
                     Options |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_SEGMENTATION_OPTIONS.NW_GBFINIMG_SEGMENT_VERTICAL_ROTATION;
 
                 if (MSGUIRef.Resolution1000Dpi)
@@ -205,12 +205,12 @@ namespace MELVENIX
 
                 if (!OutputData.Diag.NW_GBFINIMG_NET_WRAPPER_NO_DIAG)
                 {
-                    // When option 1048576 is set, an ambiguous or incomplete slap is retried once
+                    // When AutoIncompleteSlapSegm is set, an ambiguous or incomplete slap is retried once
                     // in incomplete-slap mode without the manual centres. The retry passes
                     // IncompleteSlap as true, so it cannot recurse again.
                     if (OutputData.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_AMBIGUOUS_SLAP ||
                         OutputData.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_INCOMPLETE_SLAP)
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1048576u) &&
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AutoIncompleteSlapSegm) &&
                            !IncompleteSlap)
                             return(DoSegmentation(false, true));
 
@@ -317,10 +317,10 @@ namespace MELVENIX
                         int NFIQQuality = GetNFIQQuality(OutputData.Segment_List[row].SegmentImagePtr, MaxWidth,
                             MaxHeight, out MinutiaList);
 
-                        // Qualities are stored unless options 1, 16777216 and 1024 are all set.
-                        if (!BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1u) ||
-                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 16777216u) ||
-                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1024u))
+                        // Qualities are stored unless Segmentation, LiveSegmentsEval and FullResPreview are all set.
+                        if (!BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) ||
+                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) ||
+                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview))
                         {
                             SegmData[Index].GBQuality = OutputData.Segment_List[row].SegmQuality.quality;
                             SegmData[Index].NFIQQuality = NFIQQuality;
@@ -357,20 +357,20 @@ namespace MELVENIX
                         }
 
                         // Check the quality of processed segments
-                        if (!BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1u) ||
-                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 16777216u) ||
-                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1024u))
+                        if (!BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) ||
+                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) ||
+                            !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview))
                         {
-                            // The pattern-completeness check (option 128) is skipped under the
+                            // The pattern-completeness check (DetectIncompletePattern) is skipped under the
                             // same three-option condition as the quality values above.
-                            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 128u))
+                            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectIncompletePattern))
                                 if (OutputData.Segment_List[row].PatternCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                                 {
                                     SegmData[Index].IncompletePatternDetected = true;
                                     PostProcessDiag |= 2u;
                                 }
                         }
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 64u))
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectInvalidPattern))
                             if (OutputData.Segment_List[row].PatternValidity < MSGUIRef.CfgData.PatternValidityThreshold)
                             {
                                 SegmData[Index].InvalidPatternDetected = true;
@@ -385,9 +385,9 @@ namespace MELVENIX
                             CntInc++;
                         }
 
-                        // With option 256, each segment is flagged separately when its absolute
+                        // With DetectInclination, each segment is flagged separately when its absolute
                         // tilt exceeds InclinationThreshold.
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 256u))
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectInclination))
                         {
                             if (Math.Abs(OutputData.Segment_List[row].Inclination) > MSGUIRef.CfgData.InclinationThreshold)
                             {
@@ -407,7 +407,7 @@ namespace MELVENIX
                         // floor(3.5 + 0.5) = 4, and -7 over 2 gives -3.
                         AverageInclination = Convert.ToInt32(Math.Floor(Convert.ToDouble(SumInc) / Convert.ToDouble(CntInc) + 0.5));
 
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 256u))
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectInclination))
                         {
                             if (Math.Abs(AverageInclination) > MSGUIRef.CfgData.PalmInclinationThreshold)
                             {

@@ -171,7 +171,7 @@ namespace MELVENIX
             // below is green, up to Threshold2 is yellow, and above is red. Otherwise the quality
             // value is graded the other way round, where higher is better: Threshold2 and above is
             // green. Only green returns true.
-            if (MSGUIRef.CfgData.QualityAlgorithm == 1)
+            if (MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.QualityAlgorithms.NFIQAlgorithm)
             {
                 // An NFIQ of 255 is shown as "--" in red and returns before any display update, so
                 // the device display keeps whatever it showed before.

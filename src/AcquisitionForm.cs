@@ -15,7 +15,7 @@ namespace MELVENIX
     {
 
         public BRATETIA MSGUIRef = null;
-        public int ScanResult = -1;
+        public int ScanResult = BRATETIA.GBMS_GUI_SCAN_ONGOING_OK;
 
         public bool Acquiring = false;
 
@@ -113,7 +113,7 @@ namespace MELVENIX
             if (ErrorCode != 0)
             {
                 MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_GetOptionalExternalEquipment", ErrorCode), ErrorCode);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 return;
             }
 
@@ -129,7 +129,7 @@ namespace MELVENIX
                 if (ErrorCode != NW_GBFINIMG_ErrorCodes.NW_GBFINIMG_NO_ERROR)
                 {
                     MSGUIRef.SetError("NW_GBFINIMG_SetRotationBuffer1000DPI", ErrorCode);
-                    ScanResult = 1;
+                    ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                     return;
                 }
             }
@@ -190,8 +190,8 @@ namespace MELVENIX
 
             lblPersonID.Text = PersonID;
 
-            // Bit 4 of the session options hides the advanced view check box.
-            if(BRATETIA.CheckMask(MSGUIRef.SessionOptions, 4u))
+            // The NoAdvancedView session option hides the advanced view check box.
+            if(BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.NoAdvancedView))
             {
                 chkAdvancedView.Visible = false;
             }
@@ -202,9 +202,9 @@ namespace MELVENIX
 
             if (MSGUIRef.DryFingerImageEnhancementSupported)
             {
-                // The initial dry finger setting comes from bit 8 of the session options, and only
+                // The initial dry finger setting comes from the DryFingerImageEnhancement session option, and only
                 // when the device supports the enhancement.
-                chkDryFingerImageEnhancement.Checked = BRATETIA.CheckMask(MSGUIRef.SessionOptions, 8u);
+                chkDryFingerImageEnhancement.Checked = BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.DryFingerImageEnhancement);
                 chkDryFingerImageEnhancement.Enabled = true;
             }
             else
@@ -234,7 +234,7 @@ namespace MELVENIX
                 // ScanResult 2 tells the caller it was skipped.
                 if(CheckAllUnavailableFingers())
                 {
-                    ScanResult = 2;
+                    ScanResult = BRATETIA.ReturnCodes.Ret_SkipImage;
                     return;
                 }
             }
@@ -250,7 +250,7 @@ namespace MELVENIX
             if (ErrorCode != 0)
             {
                 MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_GetImageSize3", ErrorCode), ErrorCode);
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                 return;
             }
 
@@ -273,7 +273,7 @@ namespace MELVENIX
             {
                 panIAFISQuality.Visible = true;
                 // Quality algorithm 1 selects legend mode 0; any other value selects mode 1.
-                if (MSGUIRef.CfgData.QualityAlgorithm == 1)
+                if (MSGUIRef.CfgData.QualityAlgorithm == BRATETIA.QualityAlgorithms.NFIQAlgorithm)
                 {
                     thresholdsLegendQuality.SetThresholds(ScannedObject.QualityThreshold1, ScannedObject.QualityThreshold2, 0);
                 }
@@ -356,7 +356,7 @@ namespace MELVENIX
             }
 
             // Checking if dry/wet mode is supported
-            if (MSGUIRef.DryFingerImageEnhancementSupported && MSGUIRef.FingerContactEvalMode == 1)
+            if (MSGUIRef.DryFingerImageEnhancementSupported && MSGUIRef.FingerContactEvalMode == BRATETIA.FingerContactEvaluationMode.DryWetWarning)
             {
                 // Hiding contrast panel
                 panDryWet.Visible = true;
@@ -506,12 +506,12 @@ namespace MELVENIX
             }
 
             // LED colour setting during acquisition is switched on when blocking is configured, or
-            // when options 1, 16777216 and 1024 are all set, the same combination that enables
+            // when Segmentation, LiveSegmentsEval and FullResPreview are all set, the same combination that enables
             // live segmentation on slaps.
             if (MSGUIRef.CfgData.BlockAutocaptureLedColorFeedback ||
-               (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1u) &&
-                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 16777216u) &&
-                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1024u)))
+               (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) &&
+                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) &&
+                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview)))
             {
                 if (LedPresent)
                 {
@@ -521,7 +521,7 @@ namespace MELVENIX
                     if (ErrorCode != 0)
                     {
                         MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_EnableLEDColorSettingDuringAcquisition", ErrorCode), ErrorCode);
-                        ScanResult = 1;
+                        ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                         return;
                     }
                 }
@@ -544,7 +544,7 @@ namespace MELVENIX
             }
             // Enable Dry Wet mode if supported
             int ContrastThreshold2 = 0;
-            if (MSGUIRef.DryFingerImageEnhancementSupported && MSGUIRef.FingerContactEvalMode == 1)
+            if (MSGUIRef.DryFingerImageEnhancementSupported && MSGUIRef.FingerContactEvalMode == BRATETIA.FingerContactEvaluationMode.DryWetWarning)
             {
                 // The upper bound of acquisition is not used.
                 ContrastThreshold2 = 0;
@@ -556,18 +556,18 @@ namespace MELVENIX
             }
 
             // Enabling Roll Stripe Acquisition
-            if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && MSGUIRef.RollStripeSupported && ScanArea != 4u)
+            if(BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && MSGUIRef.RollStripeSupported && ScanArea != BRATETIA.ScanAreaValues.GBMS_SCAN_AREA_CORNER)
             {             
                 ErrorCode = GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ScanSettingsRoutines.GBMSAPI_NET_ROLL_EnableRollStripeAcquisition(ScanArea,
                                                                                                                        BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 
-                                                                                                                       4194304u));
+                                                                                                                       BRATETIA.AcquisitionOption.EnableRollStripeAcquisition));
                 if (ErrorCode != 0)
                 {
                     MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_ROLL_EnableRollStripeAcquisition", ErrorCode), ErrorCode);
-                    ScanResult = 1;
+                    ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
                     return;
                 }
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 4194304u))
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.EnableRollStripeAcquisition))
                 {
                     listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Roll_Stripe_Acquisition_Active"), "Info.bmp");
                 }     
@@ -575,9 +575,9 @@ namespace MELVENIX
 
             // Live Segmentation evaluation (only during autocapture on standard slaps)
             if (BRATETIA.IsSlap(ScannedObject.ScannedObjectID) &&
-                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1u) &&
-                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 16777216u) &&
-                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1024u))
+                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) &&
+                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) &&
+                BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview))
             {
                 listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Live_Segm_Eval_Active"), "Info.bmp");
             }
@@ -597,7 +597,7 @@ namespace MELVENIX
                 MSGUIRef.SetError(MSGUIRef.GetMSAPIErrorMessage("GBMSAPI_NET_StartAcquisition2", ErrorCode), ErrorCode);
                 // On failure the form does not return to an idle state here; ScanResult 1 is the
                 // only signal.
-                ScanResult = 1;
+                ScanResult = BRATETIA.ReturnCodes.Ret_Failure;
             }
         }
 
@@ -680,39 +680,39 @@ namespace MELVENIX
             ScanOptions = 0u;
 
             // Checking Image auto-acquisition mode
-            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 1024u) && BRATETIA.CheckMask(SupportedOptions, 16u))
+            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_NO_FULL_RES_PREVIEW))
             {
-                ScanOptions |= 16u;
+                ScanOptions |= BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_NO_FULL_RES_PREVIEW;
             }
 
             // Checking Sequence check mode (not for rolls)
-            if (!BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 2u) && BRATETIA.CheckMask(SupportedOptions, 1u))
+            if (!BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Autocapture) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_AUTOCAPTURE))
             {
-                ScanOptions |= 1u;
+                ScanOptions |= BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_AUTOCAPTURE;
             }
 
             // Checking Movement speed feedback mode (only for rolls)
             if (BRATETIA.IsRolled(ScannedObject.ScannedObjectID))
             {
-                // For rolls, movement speed feedback (2) takes priority; otherwise 2048 asks for
-                // option 4 if supported, and only when 2048 is absent does 4096 set option 8,
-                // without a support check.
-                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 32768u) && BRATETIA.CheckMask(SupportedOptions, 2u))
+                // For rolls, NoRollPreview (scanning acceleration) takes priority; otherwise
+                // RollPreviewManualStop asks for roll side detection if supported, and only when it
+                // is absent does RollPreviewType set scan option 8, without a support check.
+                if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.NoRollPreview) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION))
                 {
-                    ScanOptions |= 2u;
+                    ScanOptions |= BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_PERFORM_SCANNING_ACCELERATION;
                 }
                 else
                 {
-                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 2048u))
+                    if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RollPreviewManualStop))
                     {
-                        if (BRATETIA.CheckMask(SupportedOptions, 4u))
+                        if (BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_ROLL_SIDE_DETECTION_ENABLED))
                         {
-                            ScanOptions |= 4u;
+                            ScanOptions |= BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_ROLL_SIDE_DETECTION_ENABLED;
                         }
                     }
                     else
                     {
-                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 4096u))
+                        if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.RollPreviewType))
                         {
                             ScanOptions |= 8u;
                         }
@@ -722,9 +722,9 @@ namespace MELVENIX
             }
 
             // Checking Display full quality image mode
-            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 131072u) && BRATETIA.CheckMask(SupportedOptions, 64u))
+            if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.HighSpeedPreview) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_FAST_EVAL))
             {
-                ScanOptions |= 64u;
+                ScanOptions |= BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_FAST_EVAL;
             }
 
             // Checking Dry/Wet finger mode
@@ -737,15 +737,15 @@ namespace MELVENIX
             }
 
             // Checking Enhanced IQS (only for rolls)
-            if (BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, 2097152u) && BRATETIA.CheckMask(SupportedOptions, 128u))
+            if (BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AdaptRollAreaPosition) && BRATETIA.CheckMask(SupportedOptions, BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_ADAPT_ROLL_AREA_POSITION))
             {
-                ScanOptions |= 128u;
+                ScanOptions |= BRATETIA.ScanOptionsList.GBMS_SCAN_OPTION_ADAPT_ROLL_AREA_POSITION;
                 // Adaptive roll direction 2 adds 256 and 3 adds 512; other values add neither.
-                if (MSGUIRef.AdaptiveRollDir == 2)
+                if (MSGUIRef.AdaptiveRollDir == BRATETIA.AdaptiveRollDirection.ToLeft)
                 {
                     ScanOptions |= 256u;
                 }
-                else if (MSGUIRef.AdaptiveRollDir == 3)
+                else if (MSGUIRef.AdaptiveRollDir == BRATETIA.AdaptiveRollDirection.ToRight)
                 {
                     ScanOptions |= 512u;
                 }

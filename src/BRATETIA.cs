@@ -1295,7 +1295,7 @@ namespace MELVENIX
             this.OnAcquisition = true;
 
             // prepare acquisition form
-            this.frmAcquisition.ScanResult = -1;
+            this.frmAcquisition.ScanResult = GBMS_GUI_SCAN_ONGOING_OK;
             this.frmAcquisition.ScannedObject = SO;
             this.frmAcquisition.Enabled = true;
 
@@ -1312,7 +1312,7 @@ namespace MELVENIX
             // Application.DoEvents keeps the form's UI and events running on this thread. A 1 ms
             // sleep every fifth pass keeps the loop from spinning at full CPU. Calling this from a
             // thread without a message loop would never let the form progress.
-            while (this.frmAcquisition.ScanResult == -1 ||
+            while (this.frmAcquisition.ScanResult == GBMS_GUI_SCAN_ONGOING_OK ||
                    this.frmAcquisition.Acquiring)
             {
                 Application.DoEvents();
