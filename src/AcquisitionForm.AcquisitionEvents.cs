@@ -570,7 +570,7 @@ namespace MELVENIX
 				if(LCDPresent) GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(74, 0); // Acquisition timeout
 
 				btnRepeat.Enabled = true; btnRepeat.Focus();
-				if(PedalPresent) StartListenPedal(2); // Enable repeat only
+				if(PedalPresent) StartListenPedal(PedalTestConditions.PedalPressing); // Enable repeat only
 				if(LCDPresent) ListenerTimer.Enabled = true;
 
 				return 1;
@@ -588,7 +588,7 @@ namespace MELVENIX
 				if(LCDPresent) GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(28, 0); // Manual Stop: repeat acquisition
 
 				btnRepeat.Enabled = true; btnRepeat.Focus();
-				if(PedalPresent) StartListenPedal(2); // Enable repeat only
+				if(PedalPresent) StartListenPedal(PedalTestConditions.PedalPressing); // Enable repeat only
 				if(LCDPresent) ListenerTimer.Enabled = true;
 
 				return 1;
@@ -602,7 +602,7 @@ namespace MELVENIX
 				if(LCDPresent) GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(26, 0); // No object detected
 
 				btnRepeat.Enabled = true; btnRepeat.Focus();
-				if(PedalPresent) StartListenPedal(2); // Enable repeat only
+				if(PedalPresent) StartListenPedal(PedalTestConditions.PedalPressing); // Enable repeat only
 				if(LCDPresent) ListenerTimer.Enabled = true;
 
 				return 1;
@@ -734,13 +734,13 @@ namespace MELVENIX
 					Application.DoEvents();
 					if(LCDPresent) GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(20, 0); // Autoaccept failed, continue manually
 
-					if(PedalPresent) StartListenPedal(2); // Enable repeat only
+					if(PedalPresent) StartListenPedal(PedalTestConditions.PedalPressing); // Enable repeat only
 					if(LCDPresent) ListenerTimer.Enabled = true;
 				}
 			}
 			else
 			{
-				if(PedalPresent) StartListenPedal(2); // Enable repeat only
+				if(PedalPresent) StartListenPedal(PedalTestConditions.PedalPressing); // Enable repeat only
 				if(LCDPresent) ListenerTimer.Enabled = true;
 			}
 

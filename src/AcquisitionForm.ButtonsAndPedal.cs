@@ -529,7 +529,7 @@ namespace MELVENIX
 			// Slap mode: releasing the pedal clears the message and stops listening; holding it
 			// unchanged for 2000 ms or more shows the release-pedal alarm, which repeats on every
 			// tick while the pedal stays down.
-			if (PedalInfo.Condition == 1)
+			if (PedalInfo.Condition == PedalTestConditions.ReleasePedal)
 			{
 				// Slaps
 				if (!PedalInfo.PedalPressed)
@@ -557,7 +557,7 @@ namespace MELVENIX
 					}
 				}
 			}
-			else if (PedalInfo.Condition == 2)
+			else if (PedalInfo.Condition == PedalTestConditions.PedalPressing)
 			{
 				// Palmaresti
 				if (LastPedalPressed == PedalInfo.PedalPressed)

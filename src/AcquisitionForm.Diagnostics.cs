@@ -473,13 +473,13 @@ namespace MELVENIX
 
             // Plain four fingers
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag, 
-                0x00000004))
+                PostProcessDiagnostic.Diag_InvalidPattern))
             {
                 // The short and long texts are the same string for the segmentation items.
-                Item = new DiagnosticItem(0x00000004,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_InvalidPattern,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Invalid_Pattern"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Invalid_Pattern"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000004))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_InvalidPattern))
                 {
                     lstDiag.Items.Add(Item);
                     // This is the first segmentation block, and it assigns PRLMessage without
@@ -498,12 +498,12 @@ namespace MELVENIX
 
             // Plain Four Fingers Incomplete
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag, 
-                0x00000002))
+                PostProcessDiagnostic.Diag_IncompletePattern))
             {
-                Item = new DiagnosticItem(0x00000002,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_IncompletePattern,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Incomplete_Pattern"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Incomplete_Pattern"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000002))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_IncompletePattern))
                 {
                     lstDiag.Items.Add(Item);
                     // Only taken when the invalid-pattern bit did not also switch on in this call,
@@ -519,12 +519,12 @@ namespace MELVENIX
 
             // Finger inclination
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000001))
+                PostProcessDiagnostic.Diag_Inclination))
             {
-                Item = new DiagnosticItem(0x00000001,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_Inclination,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Finger_Inclination"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Finger_Inclination"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000001))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_Inclination))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -538,12 +538,12 @@ namespace MELVENIX
 
             // Suspicious slaps
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000008))
+                PostProcessDiagnostic.Diag_SegmAmbiguousSlap))
             {
-                Item = new DiagnosticItem(0x00000008,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_SegmAmbiguousSlap,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Ambiguous_Slap"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Ambiguous_Slap"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000008))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmAmbiguousSlap))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -557,12 +557,12 @@ namespace MELVENIX
 
             // Incomplete Slaps
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000010))
+                PostProcessDiagnostic.Diag_SegmIncompleteSlap))
             {
-                Item = new DiagnosticItem(0x00000010,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_SegmIncompleteSlap,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Incomplete_Slap"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Incomplete_Slap"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000010))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmIncompleteSlap))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -576,12 +576,12 @@ namespace MELVENIX
 
             // Incomplete Slaps
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000020))
+                PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap))
             {
-                Item = new DiagnosticItem(0x00000020,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Possible_Incomplete_Slap"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Possible_Incomplete_Slap"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000020))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -595,12 +595,12 @@ namespace MELVENIX
 
             // Left/Right mixups
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000040))
+                PostProcessDiagnostic.Diag_LeftRightMixup))
             {
-                Item = new DiagnosticItem(0x00000040,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_LeftRightMixup,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Left_Right_Mixup"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Left_Right_Mixup"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000040))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_LeftRightMixup))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -614,12 +614,12 @@ namespace MELVENIX
 
             // Possible Left/Right mixups
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000080))
+                PostProcessDiagnostic.Diag_PossibleLeftRightMixup))
             {
-                Item = new DiagnosticItem(0x00000080,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_PossibleLeftRightMixup,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Possible_Left_Right_Mixup"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Possible_Left_Right_Mixup"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000080))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_PossibleLeftRightMixup))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -633,12 +633,12 @@ namespace MELVENIX
 
             // Missing Phalanges
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000100))
+                PostProcessDiagnostic.Diag_MissingPhalange))
             {
-                Item = new DiagnosticItem(0x00000100,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_MissingPhalange,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Missing_Phalange"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Missing_Phalange"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000100))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_MissingPhalange))
                 {
                     lstDiag.Items.Add(Item);
                     // This bit and 0x00000200 map to the same LCD message as the
@@ -654,12 +654,12 @@ namespace MELVENIX
 
             // Missing interdiagital
             if (BRATETIA.CheckMask(PostProcessDiag ^ PrevPostProcessDiag,
-                0x00000200))
+                PostProcessDiagnostic.Diag_MissingInterdigital))
             {
-                Item = new DiagnosticItem(0x00000200,
+                Item = new DiagnosticItem(PostProcessDiagnostic.Diag_MissingInterdigital,
                     MSGUIRef.GetLocalizedString("Segm_Diag_Missing_Interdigital"),
                     MSGUIRef.GetLocalizedString("Segm_Diag_Missing_Interdigital"));
-                if (BRATETIA.CheckMask(PostProcessDiag, 0x00000200))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_MissingInterdigital))
                 {
                     lstDiag.Items.Add(Item);
                     if (PRLMessage == 0)
@@ -683,9 +683,9 @@ namespace MELVENIX
                 BRATETIA.CheckMask(LastDiagnostic, 0x00020000) ||
                 BRATETIA.CheckMask(LastDiagnostic, 0x00040000) ||
                 BRATETIA.CheckMask(LastDiagnostic, 0x00080000) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000008) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000010) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000040))
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmAmbiguousSlap) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmIncompleteSlap) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_LeftRightMixup))
             {
                 DiagForeColor = Color.Red;
             }
@@ -700,13 +700,13 @@ namespace MELVENIX
                 BRATETIA.CheckMask(LastDiagnostic, 0x00400000) ||
                 BRATETIA.CheckMask(LastDiagnostic, 0x00800000) ||
                 BRATETIA.CheckMask(LastDiagnostic, 0x20000000) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000004) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000002) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000001) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000080) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000020) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000100) ||
-                BRATETIA.CheckMask(PostProcessDiag, 0x00000200))
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_InvalidPattern) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_IncompletePattern) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_Inclination) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_PossibleLeftRightMixup) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_MissingPhalange) ||
+                BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_MissingInterdigital))
             {
                 // Red takes precedence over yellow. If an error bit and a warning bit are both
                 // set, the list stays red. With no bits from either group set, it keeps

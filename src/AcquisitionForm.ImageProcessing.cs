@@ -174,11 +174,9 @@ namespace MELVENIX
 
                 if (!OutputStruct.Diag.NW_GBFINIMG_NET_WRAPPER_NO_DIAG)
                 {
-                    // These bits are set directly as raw values rather than through the named
-                    // diagnostic defines.
-                    if (OutputStruct.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_LEFT_RIGHT_HAND_MIX)
+                                        if (OutputStruct.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_LEFT_RIGHT_HAND_MIX)
                     {
-                        PostProcessDiag |= 64;
+                        PostProcessDiag |= PostProcessDiagnostic.Diag_LeftRightMixup;
                     }
                     if (OutputStruct.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_AMBIGUOUS_SLAP)
                     {
@@ -186,7 +184,7 @@ namespace MELVENIX
                         // too-many-digits flag. The same bit 8 is cleared again once the outside
                         // of the box has been cleared automatically.
                         if (BRATETIA.IsSingleFinger(ScannedObject.ScannedObjectID))
-                            PostProcessDiag |= 8;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_SegmAmbiguousSlap;
                         else
                             PostProcessDiag |= ActJointAnalysisDiagnosticDefines.ACTDIAG_TOO_MANY_DIGITS;
                     }
@@ -220,7 +218,7 @@ namespace MELVENIX
                     if (BRATETIA.IsRolled(ScannedObject.ScannedObjectID) && BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.AutoClearOutsideRoll))
                     {
                         ClearOutsideBoundingBox();
-                        PostProcessDiag &= ~8u;
+                        PostProcessDiag &= ~PostProcessDiagnostic.Diag_SegmAmbiguousSlap;
                     }
                     else   
                     {
@@ -423,8 +421,8 @@ namespace MELVENIX
 
 
                 int Threshold;
-                // Finger IDs "34" and "31" use the configured threshold instead of the fixed one.
-                if (FingerID == "34" || FingerID == "31")
+                // The interdigital areas use the configured threshold instead of the fixed one.
+                if (FingerID == HandPart.LeftInterdigital || FingerID == HandPart.RightInterdigital)
                 {
                     Threshold = MSGUIRef.CfgData.UpperLowerPalmIdentityCheckThreshold;
                 }
@@ -454,15 +452,15 @@ namespace MELVENIX
 
         /// <summary>
         /// Returns false only when a segment is missing, the session requires all enabled images
-        /// and no unavailability reason is recorded (-1). IDs "34", "31", "99" and "98" are never
+        /// and no unavailability reason is recorded (-1). The interdigital and phalanges areas are never
         /// required.
         /// </summary>
         private bool AreSegmentsAllFound()
         {
             for (int i = 0; i < SegmData.Count; i++)
             {
-                if (SegmData[i].FingerID == "34" || SegmData[i].FingerID == "31" ||
-                    SegmData[i].FingerID == "99" || SegmData[i].FingerID == "98")
+                if (SegmData[i].FingerID == HandPart.LeftInterdigital || SegmData[i].FingerID == HandPart.RightInterdigital ||
+                    SegmData[i].FingerID == HandPart.LeftFingerPhalanges || SegmData[i].FingerID == HandPart.RightFingerPhalanges)
                     continue;
 
                 if (!SegmData[i].Found && BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.AskUnavailabilityReason) &&
@@ -490,8 +488,8 @@ namespace MELVENIX
             {
                 for(int i=0; i<SegmData.Count; i++)
                 {
-                    if (SegmData[i].FingerID == "34" || SegmData[i].FingerID == "31" ||
-                        SegmData[i].FingerID == "99" || SegmData[i].FingerID == "98")
+                    if (SegmData[i].FingerID == HandPart.LeftInterdigital || SegmData[i].FingerID == HandPart.RightInterdigital ||
+                        SegmData[i].FingerID == HandPart.LeftFingerPhalanges || SegmData[i].FingerID == HandPart.RightFingerPhalanges)
                         continue;
                     
                     if (!SegmData[i].Found)
@@ -522,8 +520,8 @@ namespace MELVENIX
                 int Index = 0;
                 for (int i = 0; i < SegmData.Count; i++)
                 {
-                    if (SegmData[i].FingerID == "34" || SegmData[i].FingerID == "31" ||
-                        SegmData[i].FingerID == "99" || SegmData[i].FingerID == "98")
+                    if (SegmData[i].FingerID == HandPart.LeftInterdigital || SegmData[i].FingerID == HandPart.RightInterdigital ||
+                        SegmData[i].FingerID == HandPart.LeftFingerPhalanges || SegmData[i].FingerID == HandPart.RightFingerPhalanges)
                         continue;
 
                     if (!SegmData[i].Found)

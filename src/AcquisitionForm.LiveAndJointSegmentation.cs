@@ -162,7 +162,7 @@ namespace MELVENIX
                         // 16/32 incomplete slap (fatal/non-fatal), 64/128 hand mix
                         // (fatal/non-fatal), 256 missing joint part, 512 interdigital area not
                         // found.
-                        PostProcessDiag |= 8u;
+                        PostProcessDiag |= PostProcessDiagnostic.Diag_SegmAmbiguousSlap;
 		                ///////// Warning: this diagnostic could indicate also that a finger is missing
                     }
 
@@ -174,11 +174,11 @@ namespace MELVENIX
                         // came back.
                         if (FatalFail)
                         {
-                            PostProcessDiag |= 16u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_SegmIncompleteSlap;
                         }
                         else
                         {
-                            PostProcessDiag |= 32u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap;
                         }
                     }
 
@@ -186,11 +186,11 @@ namespace MELVENIX
                     {
                         if (FatalFail)
                         {
-                            PostProcessDiag |= 64u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_LeftRightMixup;
                         }
                         else
                         {
-                            PostProcessDiag |= 128u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_PossibleLeftRightMixup;
                         }
                     }
                 }
@@ -284,7 +284,7 @@ namespace MELVENIX
 			            if((Int64)(UInt64)NewSegmData.Segment_List[i].PatternCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
 			            {
 				            SegmData[foundPosition].IncompletePatternDetected = true;
-				            PostProcessDiag |= 2u;
+				            PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
 				            EtfAvailable = false;
 				            segmQualitySufficient = false;
 			            }
@@ -422,7 +422,7 @@ namespace MELVENIX
                             if (leftCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                             {
                                 SegmData[it].IncompletePatternDetected = true;
-                                PostProcessDiag |= 2u;
+                                PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
 
                             }
                         }
@@ -448,7 +448,7 @@ namespace MELVENIX
                         if (rightCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                         {
                             SegmData[it].IncompletePatternDetected = true;
-                            PostProcessDiag |= 2u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
                         }
                     }
                 }
@@ -462,7 +462,7 @@ namespace MELVENIX
                 // method still returns true. Only a library error returns false.
                 if (MissingPart)
                 {
-                    PostProcessDiag |= 256u;
+                    PostProcessDiag |= PostProcessDiagnostic.Diag_MissingPhalange;
                     listViewMessages.Items.Add(MSGUIRef.GetLocalizedString("Msg_Manual_Segm_Info"), "Info.bmp");
                 }
 
@@ -483,15 +483,15 @@ namespace MELVENIX
             GBFINIMG_NET_WRAPPER.NW_GBFINIMG_ProcessImage.GBFINIMG_GetPalmPrintInterdigitalAreaBoundingBox(out InterdigL, out InterdigR, out InterdigT, out InterdigB, out InterdigCompletness, out QualityMap);
 
             string FingerId;
-            // Scanned objects 26 and 28 use finger ID "34". Every other object uses "31".
+            // Scanned objects 26 and 28 use LeftInterdigital. Every other object uses RightInterdigital.
             if (ScannedObject.ScannedObjectID == 26 ||
                 ScannedObject.ScannedObjectID == 28)
             {
-                FingerId = "34";
+                FingerId = HandPart.LeftInterdigital;
             }
             else
             {
-                FingerId = "31"; //Right
+                FingerId = HandPart.RightInterdigital; //Right
             }
 
             int Index = IndexOfFingerSegm(FingerId);
@@ -502,7 +502,7 @@ namespace MELVENIX
             {
                 SegmData[Index].Found = false;
                 IncompletePatternDetected = true;
-                PostProcessDiag |= 512u;
+                PostProcessDiag |= PostProcessDiagnostic.Diag_MissingInterdigital;
                 return;
             }
 
@@ -561,7 +561,7 @@ namespace MELVENIX
                 if (InterdigCompletness < MSGUIRef.CfgData.InterdigitalCompletenessThreshold)
                 {
                     SegmData[Index].IncompletePatternDetected = true;
-                    PostProcessDiag |= 2u;
+                    PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
                 }
             }
         }
@@ -579,14 +579,14 @@ namespace MELVENIX
             string FingerId;
             int index;
 
-            // Scanned object 26 uses finger ID "99". Every other object uses "98".
+            // Scanned object 26 uses LeftFingerPhalanges. Every other object uses RightFingerPhalanges.
             if (ScannedObject.ScannedObjectID == 26)
             {
-                FingerId = "99";
+                FingerId = HandPart.LeftFingerPhalanges;
             }
             else
             {
-                FingerId = "98";
+                FingerId = HandPart.RightFingerPhalanges;
             }
 
             index = IndexOfFingerSegm(FingerId);
@@ -597,7 +597,7 @@ namespace MELVENIX
             {
                 SegmData[index].Found = false;
                 IncompletePatternDetected = true;
-                PostProcessDiag |= 2u;
+                PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
                 return;
             }
 
@@ -636,7 +636,7 @@ namespace MELVENIX
                 if (Completness < MSGUIRef.CfgData.FingerPhalangesCompletenessThreshold)
                 {
                     SegmData[index].IncompletePatternDetected = true;
-                    PostProcessDiag |= 2u;
+                    PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
                 }
             }
         }

@@ -74,7 +74,7 @@ namespace MELVENIX
                             // Entries with these four IDs are skipped here: they get no per-finger
                             // state, no indicator bit and no slot on the LCD. The upper-palm
                             // branch below evaluates them separately by ID.
-                            if ((SegmData[i].FingerID != "34") && (SegmData[i].FingerID != "31") && (SegmData[i].FingerID != "99") && (SegmData[i].FingerID != "98"))
+                            if ((SegmData[i].FingerID != HandPart.LeftInterdigital) && (SegmData[i].FingerID != HandPart.RightInterdigital) && (SegmData[i].FingerID != HandPart.LeftFingerPhalanges) && (SegmData[i].FingerID != HandPart.RightFingerPhalanges))
                             {
                                 if (SegmData[i].Found == true)
                                 {
@@ -163,16 +163,16 @@ namespace MELVENIX
                         if (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID))
                         {
                             string UpperPalmFingerID;
-                            // ScannedObjectID 26 picks the "34"/"99" pair and any other upper palm
-                            // picks "31"/"98". These are the same IDs that are skipped in the
+                            // ScannedObjectID 26 picks the left interdigital and phalanges and any other upper palm
+                            // picks the right ones. These are the same IDs that are skipped in the
                             // per-finger loop above.
                             if (ScannedObject.ScannedObjectID == 26)
                             {
-                                UpperPalmFingerID = "34";
+                                UpperPalmFingerID = HandPart.LeftInterdigital;
                             }
                             else
                             {
-                                UpperPalmFingerID = "31";
+                                UpperPalmFingerID = HandPart.RightInterdigital;
                             }
                             // The index is passed on without a check for "not found". What
                             // EvalSegmentIAFISQuality does with such an index is decided inside
@@ -184,11 +184,11 @@ namespace MELVENIX
                             }
                             if (ScannedObject.ScannedObjectID == 26)
                             {
-                                UpperPalmFingerID = "99";
+                                UpperPalmFingerID = HandPart.LeftFingerPhalanges;
                             }
                             else
                             {
-                                UpperPalmFingerID = "98";
+                                UpperPalmFingerID = HandPart.RightFingerPhalanges;
                             }
                             i = IndexOfFingerSegm(UpperPalmFingerID);
                             if (EvalSegmentIAFISQuality(i) == false)
@@ -255,18 +255,18 @@ namespace MELVENIX
                         RetVal = false;
                     }
                 }
-                // Lower palms check the single segment chosen by ID: 28 gives "34" and any other
-                // lower palm gives "31".
+                // Lower palms check the single segment chosen by ID: 28 gives LeftInterdigital and any other
+                // lower palm gives RightInterdigital.
                 if (BRATETIA.IsLowerPalm(ScannedObject.ScannedObjectID))
                 {
                     string LowerPalmFingerID;
                     if (ScannedObject.ScannedObjectID == 28)
                     {
-                        LowerPalmFingerID = "34";
+                        LowerPalmFingerID = HandPart.LeftInterdigital;
                     }
                     else
                     {
-                        LowerPalmFingerID = "31";
+                        LowerPalmFingerID = HandPart.RightInterdigital;
                     }
                     int i = IndexOfFingerSegm(LowerPalmFingerID);
                     if (EvalSegmentIAFISQuality(i) == false)
@@ -547,7 +547,7 @@ namespace MELVENIX
                     // A right-click on a visible, editable box opens the edit menu for that box.
                     // Otherwise, on segmented objects, it opens the menu that adds a segment at
                     // the click point.
-                    if ((SegmData[i].FingerID != "34") && (SegmData[i].FingerID != "31") && (SegmData[i].FingerID != "99") && (SegmData[i].FingerID != "98") && (SegmData[i].BoundingBox.Visible == true) && (CheckMousePosition(SenderControl, e.X, e.Y, SegmData[i].BoundingBox.ViewRect, 0)))
+                    if ((SegmData[i].FingerID != HandPart.LeftInterdigital) && (SegmData[i].FingerID != HandPart.RightInterdigital) && (SegmData[i].FingerID != HandPart.LeftFingerPhalanges) && (SegmData[i].FingerID != HandPart.RightFingerPhalanges) && (SegmData[i].BoundingBox.Visible == true) && (CheckMousePosition(SenderControl, e.X, e.Y, SegmData[i].BoundingBox.ViewRect, 0)))
                     {
                         CurrSegmIndex = i;
                         popEditSegmMenu.Show(SenderControl, e.Location);
@@ -590,7 +590,7 @@ namespace MELVENIX
                 CurrRect = null;
                 for (int i = 0; i < SegmData.Count; i++)
                 {
-                    if ((SegmData[i].FingerID != "34") && (SegmData[i].FingerID != "31") && (SegmData[i].FingerID != "99") && (SegmData[i].FingerID != "98"))
+                    if ((SegmData[i].FingerID != HandPart.LeftInterdigital) && (SegmData[i].FingerID != HandPart.RightInterdigital) && (SegmData[i].FingerID != HandPart.LeftFingerPhalanges) && (SegmData[i].FingerID != HandPart.RightFingerPhalanges))
                     {
                         Options = SizeOptions.AllowResize | SizeOptions.AllowMove;
                         if ((SegmData[i].BoundingBox.Visible == true) && (CheckMousePosition(SenderControl, e.X, e.Y, SegmData[i].BoundingBox.ViewRect, Options)))

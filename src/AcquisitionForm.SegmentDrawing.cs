@@ -231,12 +231,12 @@ namespace MELVENIX
             // These FingerID values take their thresholds from the global configuration. Every
             // other segment uses its own per-segment entry at the same Index. That means Index
             // must be valid in both SegmData and MSGUIRef.SegmCfgData.
-            if (this.SegmData[Index].FingerID == "34" || this.SegmData[Index].FingerID == "31")    /// Interdigitals
+            if (this.SegmData[Index].FingerID == HandPart.LeftInterdigital || this.SegmData[Index].FingerID == HandPart.RightInterdigital)    /// Interdigitals
             {
                 Threshold1 = MSGUIRef.CfgData.InterdigitalQualityThreshold1;
                 Threshold2 = MSGUIRef.CfgData.InterdigitalQualityThreshold2;
             }
-            else if (this.SegmData[Index].FingerID == "99" || this.SegmData[Index].FingerID == "98")  /// Finger phalanges
+            else if (this.SegmData[Index].FingerID == HandPart.LeftFingerPhalanges || this.SegmData[Index].FingerID == HandPart.RightFingerPhalanges)  /// Finger phalanges
             {
                 Threshold1 = MSGUIRef.CfgData.FingerPhalangesQualityThreshold1;
                 Threshold2 = MSGUIRef.CfgData.FingerPhalangesQualityThreshold2;

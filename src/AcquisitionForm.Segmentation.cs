@@ -215,20 +215,20 @@ namespace MELVENIX
                             return(DoSegmentation(false, true));
 
                     if (OutputData.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_AMBIGUOUS_SLAP)
-                        PostProcessDiag |= 8u;
+                        PostProcessDiag |= PostProcessDiagnostic.Diag_SegmAmbiguousSlap;
                     // Bit 16 means the incomplete slap produced no segments, while 32 means
                     // segments were still returned. Bits 64 and 128 split the hand mix case the
                     // same way.
                     if (OutputData.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_INCOMPLETE_SLAP)
                         if (BadSegmData)
-                            PostProcessDiag |= 16u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_SegmIncompleteSlap;
                         else
-                            PostProcessDiag |= 32u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap;
                     if (OutputData.Diag.NW_GBFINIMG_SEGMENTATION_FAIL_LEFT_RIGHT_HAND_MIX)
                         if (BadSegmData)
-                            PostProcessDiag |= 64u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_LeftRightMixup;
                         else
-                            PostProcessDiag |= 128u;
+                            PostProcessDiag |= PostProcessDiagnostic.Diag_PossibleLeftRightMixup;
 
                     // Any diagnostic fails a normal segmentation. Only incomplete-slap mode keeps
                     // the segments, and then the diagnostic survives only as bits in
@@ -367,14 +367,14 @@ namespace MELVENIX
                                 if (OutputData.Segment_List[row].PatternCompletness < MSGUIRef.CfgData.PatternCompletenessThreshold)
                                 {
                                     SegmData[Index].IncompletePatternDetected = true;
-                                    PostProcessDiag |= 2u;
+                                    PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
                                 }
                         }
                         if (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.DetectInvalidPattern))
                             if (OutputData.Segment_List[row].PatternValidity < MSGUIRef.CfgData.PatternValidityThreshold)
                             {
                                 SegmData[Index].InvalidPatternDetected = true;
-                                PostProcessDiag |= 4u;
+                                PostProcessDiag |= PostProcessDiagnostic.Diag_InvalidPattern;
                             }
 
                         // Inclinations are summed only for upper palms, where their average is
@@ -392,7 +392,7 @@ namespace MELVENIX
                             if (Math.Abs(OutputData.Segment_List[row].Inclination) > MSGUIRef.CfgData.InclinationThreshold)
                             {
                                 SegmData[Index].InclinationDetected = true;
-                                PostProcessDiag |= 1u;
+                                PostProcessDiag |= PostProcessDiagnostic.Diag_Inclination;
                             }
                         }       
                     }
@@ -412,7 +412,7 @@ namespace MELVENIX
                             if (Math.Abs(AverageInclination) > MSGUIRef.CfgData.PalmInclinationThreshold)
                             {
                                 InclinationDetected = true;
-                                PostProcessDiag |= 1u;
+                                PostProcessDiag |= PostProcessDiagnostic.Diag_Inclination;
                             }
                         }
                     }
@@ -483,10 +483,10 @@ namespace MELVENIX
             // Only fingers that were not found and are available get a find entry. The area IDs
             // 34, 31, 99 and 98 are excluded because SetSegments gives them no menu item.
             for (int i = 0; i < SegmData.Count; i++)
-                if (!(SegmData[i].FingerID == "34") &&
-                    !(SegmData[i].FingerID == "31") &&
-                    !(SegmData[i].FingerID == "99") &&
-                    !(SegmData[i].FingerID == "98") &&
+                if (!(SegmData[i].FingerID == HandPart.LeftInterdigital) &&
+                    !(SegmData[i].FingerID == HandPart.RightInterdigital) &&
+                    !(SegmData[i].FingerID == HandPart.LeftFingerPhalanges) &&
+                    !(SegmData[i].FingerID == HandPart.RightFingerPhalanges) &&
                     !SegmData[i].Found &&
                     MSGUIRef.SegmCfgData[i].UnavailabilityReason == -1)
                     popFindSegmMenu.MenuItems.Add(SegmData[i].FindSegmMenuItem);
@@ -495,9 +495,9 @@ namespace MELVENIX
             {
                 // The incomplete-slap entry is offered only for slaps and upper palms that ended
                 // with diagnostic bit 8, 16 or 32.
-                if (BRATETIA.CheckMask(PostProcessDiag, 16u) ||
-                    BRATETIA.CheckMask(PostProcessDiag, 32u) ||
-                    BRATETIA.CheckMask(PostProcessDiag, 8u))
+                if (BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmIncompleteSlap) ||
+                    BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmPossibleIncompleteSlap) ||
+                    BRATETIA.CheckMask(PostProcessDiag, PostProcessDiagnostic.Diag_SegmAmbiguousSlap))
                 {
                     popFindSegmMenu.MenuItems.Add("-");
                     popFindSegmMenu.MenuItems.Add(MSGUIRef.GetLocalizedString("Str_Incomplete_Slap_Segm"), new EventHandler(OnIncompleteSlap_Click));
@@ -548,11 +548,11 @@ namespace MELVENIX
                 if (ScannedObject.ScannedObjectID == 26u)
                 {
                     Segment = new SegmentData();
-                    Segment.FingerID = "34";
+                    Segment.FingerID = HandPart.LeftInterdigital;
                     Segment.FingerText = MSGUIRef.GetLocalizedString("Segm_Interdigital");
                     SegmData.Add(Segment);
                     Segment = new SegmentData();
-                    Segment.FingerID = "99";
+                    Segment.FingerID = HandPart.LeftFingerPhalanges;
                     Segment.FingerText = MSGUIRef.GetLocalizedString("Segm_FingerPhalanges");
                     SegmData.Add(Segment);
                 }
@@ -578,11 +578,11 @@ namespace MELVENIX
                 if (ScannedObject.ScannedObjectID == 27u)
                 {
                     Segment = new SegmentData();
-                    Segment.FingerID = "31";
+                    Segment.FingerID = HandPart.RightInterdigital;
                     Segment.FingerText = MSGUIRef.GetLocalizedString("Segm_Interdigital");
                     SegmData.Add(Segment);
                     Segment = new SegmentData();
-                    Segment.FingerID = "98";
+                    Segment.FingerID = HandPart.RightFingerPhalanges;
                     Segment.FingerText = MSGUIRef.GetLocalizedString("Segm_FingerPhalanges");
                     SegmData.Add(Segment);
                 }
@@ -642,22 +642,22 @@ namespace MELVENIX
             else if (ScannedObject.ScannedObjectID == 28u)
             {
                 SegmentData Segment = new SegmentData();
-                Segment.FingerID = "34";
+                Segment.FingerID = HandPart.LeftInterdigital;
                 Segment.FingerText = MSGUIRef.GetLocalizedString("Segm_Interdigital");
                 SegmData.Add(Segment);
             }
             else if (ScannedObject.ScannedObjectID == 29u)
             {
                 SegmentData Segment = new SegmentData();
-                Segment.FingerID = "31";
+                Segment.FingerID = HandPart.RightInterdigital;
                 Segment.FingerText = MSGUIRef.GetLocalizedString("Segm_Interdigital");
                 SegmData.Add(Segment);
             }
             for (int i = 0; i < SegmData.Count; i++)
-                if (!(SegmData[i].FingerID == "34") &&
-                    !(SegmData[i].FingerID == "31") &&
-                    !(SegmData[i].FingerID == "99") &&
-                    !(SegmData[i].FingerID == "98"))
+                if (!(SegmData[i].FingerID == HandPart.LeftInterdigital) &&
+                    !(SegmData[i].FingerID == HandPart.RightInterdigital) &&
+                    !(SegmData[i].FingerID == HandPart.LeftFingerPhalanges) &&
+                    !(SegmData[i].FingerID == HandPart.RightFingerPhalanges))
                 {
                     SegmData[i].FindSegmMenuItem = new MenuItem(SegmData[i].FingerText);
                     // Tag carries the SegmData index so the click handler can find the segment.

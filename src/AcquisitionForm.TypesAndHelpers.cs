@@ -67,7 +67,7 @@ namespace MELVENIX
             public const uint Diag_MissingInterdigital = (1 << 9);
         }
 
-        private static class PedatTestConditions
+        private static class PedalTestConditions
         {
             public const int ReleasePedal = 1;
             public const int PedalPressing = 2;

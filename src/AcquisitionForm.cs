@@ -495,7 +495,7 @@ namespace MELVENIX
             if (PedalPresent)
             {
                 // Ignore the eventual last acquisition cycle of the Pedal before starting the next one
-                StartListenPedal(1);
+                StartListenPedal(PedalTestConditions.ReleasePedal);
                 // This wait has no timeout and lasts as long as the pedal stays pressed.
                 while (PedalInfo.PedalPressed)
                 {
