@@ -424,7 +424,7 @@ namespace MELVENIX
 					PostProcessDiag = 0;
 					if(LedPresent)
 					{
-						GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(SetIndicatorMask(ScannedObject.ScannedObjectID), BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_OFF, false);
+						GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(GetIndicatorMask(ScannedObject.ScannedObjectID), BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_OFF, false);
 					}
 					if(LiveSegmStartTime.IsRunning)
 					{
@@ -487,7 +487,7 @@ namespace MELVENIX
 				{
 					if(MSGUIRef.CfgData.BlockAutocaptureLedColorFeedback)
 					{
-						GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(SetIndicatorMask(ScannedObject.ScannedObjectID),
+						GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(GetIndicatorMask(ScannedObject.ScannedObjectID),
 							BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_ORANGE_ON, true);
 					}
 					else
@@ -516,13 +516,13 @@ namespace MELVENIX
 						if(DefaultPhaseDuration == 1)
 						{
 							// Clarify color
-							GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(SetIndicatorMask(ScannedObject.ScannedObjectID),
+							GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(GetIndicatorMask(ScannedObject.ScannedObjectID),
 								BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_OFF, false);
 						}
 						else
 						{
 							// Set green
-							GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(SetIndicatorMask(ScannedObject.ScannedObjectID),
+							GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(GetIndicatorMask(ScannedObject.ScannedObjectID),
 								BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_GREEN_ON, true);
 						}
 					}

@@ -212,11 +212,11 @@ namespace MELVENIX
 		            }
 	            }
 
-	            uint MMFSet = 0;
-	            uint MFSet = 0;
+	            uint FailedFingers = 0;
+	            uint PassedFingers = 0;
 	            // The indicator bits of matched fingers are removed from this mask below. The bits
 	            // that remain are the fingers to switch to state 0.
-	            uint MflAllFingersMask = 0xF3FF;
+	            uint UnmatchedFingers = 0xF3FF;
 	            bool segmQualitySufficient = true; 
 
 	            if(!FatalFail)
@@ -292,11 +292,11 @@ namespace MELVENIX
 		            ///////// Set empty LEDs
 		            if(!segmQualitySufficient)
 		            {
-			            MMFSet |= SetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[foundPosition].FingerID));
+			            FailedFingers |= GetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[foundPosition].FingerID));
 		            }
 		            else
 		            {
-			            MFSet |= SetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[foundPosition].FingerID)); 
+			            PassedFingers |= GetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[foundPosition].FingerID)); 
 		            }
 		            }
 
@@ -306,11 +306,11 @@ namespace MELVENIX
 		            // last, so a finger that lands in both sets ends up shown as failing.
 		            if(LedPresent)
 		            {
-			            MflAllFingersMask &= ~MFSet;
-			            MflAllFingersMask &= ~MMFSet;
-                        GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(MflAllFingersMask, 0, false); // FALSE
-                        GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(MFSet, 1, false);
-                        GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(MMFSet, 2, false);
+			            UnmatchedFingers &= ~PassedFingers;
+			            UnmatchedFingers &= ~FailedFingers;
+                        GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(UnmatchedFingers, BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_OFF, false); // FALSE
+                        GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(PassedFingers, BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_GREEN_ON, false);
+                        GBMSAPI_NET.GBMSAPI_NET_LibraryFunctions.GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(FailedFingers, BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_ORANGE_ON, false);
 		            }
 	            }
 

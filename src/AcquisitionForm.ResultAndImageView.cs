@@ -66,8 +66,8 @@ namespace MELVENIX
                         // one moves to 3 only when an unavailability reason is set, so a missing
                         // finger with no reason is still shown as 2.
                         byte[] SegmResult = { 2, 2, 2, 2 };
-                        uint UnavailableFingers = 0;
-                        uint PoorFingers = 0;
+                        uint FailedFingers = 0;
+                        uint PassedFingers = 0;
                         for (int i = 0; i < SegmData.Count; i++)
                         {
 
@@ -110,21 +110,21 @@ namespace MELVENIX
                                 if (SegmResult[i] == 1)
                                 {
                                     // A slot still at 1 after all checks adds this finger's bit to
-                                    // PoorFingers, which is sent with state 1. A slot at 2 adds
-                                    // its bit to UnavailableFingers, which is sent with state 2. A
+                                    // PassedFingers, which is sent with state 1. A slot at 2 adds
+                                    // its bit to FailedFingers, which is sent with state 2. A
                                     // slot at 3 adds no bit at all.
-                                    PoorFingers = PoorFingers | SetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[i].FingerID));
+                                    PassedFingers = PassedFingers | GetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[i].FingerID));
                                 }
                                 else if (SegmResult[i] == 2)
                                 {
-                                    UnavailableFingers = UnavailableFingers | SetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[i].FingerID));
+                                    FailedFingers = FailedFingers | GetIndicatorMask(BRATETIA.AN2KFingerIDToScannedObjectID(SegmData[i].FingerID));
                                 }
                             }
                         }
                         if (LedPresent == true)
                         {
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(PoorFingers, 1, false);
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(UnavailableFingers, 2, false);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(PassedFingers, BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_GREEN_ON, false);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(FailedFingers, BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_ORANGE_ON, false);
                         }
                         if (LCDPresent == true)
                         {
@@ -321,13 +321,13 @@ namespace MELVENIX
                     // passed, 2 otherwise.
                     if (RetVal == true)
                     {
-                        ledState = 1;
+                        ledState = BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_GREEN_ON;
                     }
                     else
                     {
-                        ledState = 2;
+                        ledState = BRATETIA.FingerIndicatorValues.SET_GBMS_GUI_FINGER_INDICATOR_ORANGE_ON;
                     }
-                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(SetIndicatorMask(ScannedObject.ScannedObjectID), ledState, false);
+                    GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_SetFingerIndicatorVUIState(GetIndicatorMask(ScannedObject.ScannedObjectID), ledState, false);
                 }
             }
             if (RetVal == true)

@@ -315,73 +315,73 @@ namespace MELVENIX
         /// 8, 16, and left hand thumb..little is 32, 64, 128, 256, 512. Objects with several
         /// fingers set every matching bit, and unknown IDs give 0, which lights nothing.
         /// </summary>
-        private uint SetIndicatorMask(uint ScanObjID)
+        private uint GetIndicatorMask(uint ScanObjID)
         {
             uint IndicatorMask = 0;
             
             if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idLeftIndexFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsLIndexFinger)
             {
-                IndicatorMask |= 64;
+                IndicatorMask |= BRATETIA.FingerIndicatorLeftIndex;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idLeftLittleFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsLLittleFinger)
             {
-                IndicatorMask |= 512;
+                IndicatorMask |= BRATETIA.FingerIndicatorLeftLittle;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idLeftMiddleFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsLMiddleFinger)
             {
-                IndicatorMask |= 128;
+                IndicatorMask |= BRATETIA.FingerIndicatorLeftMiddle;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idLeftRingFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsLRingFinger)
             {
-                IndicatorMask |= 256;
+                IndicatorMask |= BRATETIA.FingerIndicatorLeftRing;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idLeftThumb || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsLThumb)
             {
-                IndicatorMask |= 32;
+                IndicatorMask |= BRATETIA.FingerIndicatorLeftThumb;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idRightIndexFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsRIndexFinger)
             {
-                IndicatorMask |= 2;
+                IndicatorMask |= BRATETIA.FingerIndicatorRightIndex;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idRightLittleFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsRLittleFinger)
             {
-                IndicatorMask |= 16;
+                IndicatorMask |= BRATETIA.FingerIndicatorRightLittle;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idRightMiddleFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsRMiddleFinger)
             {
-                IndicatorMask |= 4;
+                IndicatorMask |= BRATETIA.FingerIndicatorRightMiddle;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idRightRingFinger || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsRRingFinger)
             {
-                IndicatorMask |= 8;
+                IndicatorMask |= BRATETIA.FingerIndicatorRightRing;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idRightThumb || ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsRThumb)
             {
-                IndicatorMask |= 1;
+                IndicatorMask |= BRATETIA.FingerIndicatorRightThumb;
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idTwoThumbs)
             {
-                IndicatorMask |= (1 | 32);
+                IndicatorMask |= (BRATETIA.FingerIndicatorRightThumb | BRATETIA.FingerIndicatorLeftThumb);
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsLFour)
             {
-                IndicatorMask |= (64 | 128 | 256 | 512);
+                IndicatorMask |= (BRATETIA.FingerIndicatorLeftIndex | BRATETIA.FingerIndicatorLeftMiddle | BRATETIA.FingerIndicatorLeftRing | BRATETIA.FingerIndicatorLeftLittle);
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idTenPrintsRFour)
             {
-                IndicatorMask |= (2 | 4 | 8 | 16);
+                IndicatorMask |= (BRATETIA.FingerIndicatorRightIndex | BRATETIA.FingerIndicatorRightMiddle | BRATETIA.FingerIndicatorRightRing | BRATETIA.FingerIndicatorRightLittle);
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idLeftIndexMiddle)
             {
-                IndicatorMask |= (64 | 128);
+                IndicatorMask |= (BRATETIA.FingerIndicatorLeftIndex | BRATETIA.FingerIndicatorLeftMiddle);
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idRightIndexMiddle)
             {
-                IndicatorMask |= (2 | 4);
+                IndicatorMask |= (BRATETIA.FingerIndicatorRightIndex | BRATETIA.FingerIndicatorRightMiddle);
             }
             else if (ScanObjID == (uint)BRATETIA.ScannedObjectID.idBothIndexes)
             {
-                IndicatorMask |= (2 | 64);
+                IndicatorMask |= (BRATETIA.FingerIndicatorRightIndex | BRATETIA.FingerIndicatorLeftIndex);
             }
 
             return IndicatorMask;
