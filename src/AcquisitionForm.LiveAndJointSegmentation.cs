@@ -17,7 +17,7 @@ namespace MELVENIX
             // This is cleared by any segment that fails the quality check or the pattern
             // completeness check. The method then returns false even though segmentation itself
             // succeeded.
-            bool EtfAvailable = true;
+            bool AllSegmentsSufficient = true;
             ResetSegments();
         
             try
@@ -74,7 +74,7 @@ namespace MELVENIX
 	            {
                     if (CheckUnavailableFingers())
                     {
-			            byte MissingFingerskMask = 0;
+			            byte MissingFingersMask = 0;
 			            // The two hand templates map the configuration slots in opposite order.
 			            // For the right hand, slots 0 to 3 are index to little. For the left hand,
 			            // slot 3 is index and slot 0 is little. An UnavailabilityReason other than
@@ -83,41 +83,41 @@ namespace MELVENIX
 			            {	
 				            if(MSGUIRef.SegmCfgData[0].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_INDEX;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_INDEX;
 				            }
 				            if(MSGUIRef.SegmCfgData[1].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_MIDDLE;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_MIDDLE;
 				            }
 				            if(MSGUIRef.SegmCfgData[2].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_RING;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_RING;
 				            }
 				            if(MSGUIRef.SegmCfgData[3].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_LITTLE;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_LITTLE;
 				            }
 			            }
 			            else
 			            {
 				            if(MSGUIRef.SegmCfgData[3].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_INDEX;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_INDEX;
 				            }
 				            if(MSGUIRef.SegmCfgData[2].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_MIDDLE;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_MIDDLE;
 				            }
 				            if(MSGUIRef.SegmCfgData[1].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_RING;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_RING;
 				            }
 				            if(MSGUIRef.SegmCfgData[0].UnavailabilityReason != -1) 
 				            {
-					            MissingFingerskMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_LITTLE;
+					            MissingFingersMask |= GBFINIMG_NET_WRAPPER.NW_GBFINIMG_MISSING_FINGER_SLAP4.NW_GBFINIMG_MISSING_FINGER_SLAP4_LITTLE;
 				            }
 			            }
-			            Segmentator.NW_GBFINIMG_Slap4_MissingFingers(MissingFingerskMask);
+			            Segmentator.NW_GBFINIMG_Slap4_MissingFingers(MissingFingersMask);
                     }
                 }
 	            else
@@ -225,7 +225,7 @@ namespace MELVENIX
 		            for (i = 0; i < NewSegmData.Segment_List.Count; i++)
 		            {
 			            // This flag is reset for each segment, so the indicator sets below
-			            // classify each finger on its own result. EtfAvailable stays false once
+			            // classify each finger on its own result. AllSegmentsSufficient stays false once
 			            // any segment fails.
 			            segmQualitySufficient = true;
 
@@ -273,7 +273,7 @@ namespace MELVENIX
 		            SegmData[foundPosition].NFIQQuality = GBQualityToNFIQ(SegmData[foundPosition].GBQuality);
                     if (!EvalSegmentIAFISQuality(foundPosition))
 		            {
-			            EtfAvailable = false;
+			            AllSegmentsSufficient = false;
 			            segmQualitySufficient = false;
 		            }
 
@@ -285,7 +285,7 @@ namespace MELVENIX
 			            {
 				            SegmData[foundPosition].IncompletePatternDetected = true;
 				            PostProcessDiag |= PostProcessDiagnostic.Diag_IncompletePattern;
-				            EtfAvailable = false;
+				            AllSegmentsSufficient = false;
 				            segmQualitySufficient = false;
 			            }
 		            }
@@ -325,7 +325,7 @@ namespace MELVENIX
 	            }
 	            else
 	            {
-		            if(!EtfAvailable)
+		            if(!AllSegmentsSufficient)
 		            {
 			            return false;
 		            }

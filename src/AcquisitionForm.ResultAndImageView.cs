@@ -221,7 +221,7 @@ namespace MELVENIX
                 // it.
                 if ((BRATETIA.IsSingleFinger(ScannedObject.ScannedObjectID)) || (((BRATETIA.IsPalm(ScannedObject.ScannedObjectID) || (BRATETIA.IsRolledThenar(ScannedObject.ScannedObjectID) || (BRATETIA.IsRolledHypothenar(ScannedObject.ScannedObjectID)))) && (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.PalmPrintQualityCalculation)))))
                 {
-                    if (EvalIAIFSQuality() == false)
+                    if (EvalIAFISQuality() == false)
                     {
                         RetVal = false;
                     }

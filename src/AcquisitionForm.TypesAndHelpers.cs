@@ -164,7 +164,7 @@ namespace MELVENIX
 
         }
 
-        private bool EvalIAIFSQuality()
+        private bool EvalIAFISQuality()
         {
             bool RetValue = false;
             // Under algorithm 1 the NFIQ value is graded, where lower is better: Threshold1 and
@@ -799,7 +799,7 @@ namespace MELVENIX
                 }
             }
         }
-        private int FindlistViewMessage(string Text)
+        private int FindListViewMessage(string Text)
         {
             int RetValue = -1;
             foreach (ListViewItem CurItem in listViewMessages.Items)
@@ -865,7 +865,7 @@ namespace MELVENIX
             ListViewItem Item = new ListViewItem(Message, Icon);
             // A message text is added only once; duplicates are ignored even when their icon
             // differs.
-            if (FindlistViewMessage(Item.Text) == -1)
+            if (FindListViewMessage(Item.Text) == -1)
             {
                 listViewMessages.Items.Add(Item);
             }
@@ -874,7 +874,7 @@ namespace MELVENIX
         private void RemoveMessageFromList(string Message)
         {
             ListViewItem Item = new ListViewItem(Message);
-            int Pos = FindlistViewMessage(Item.Text);
+            int Pos = FindListViewMessage(Item.Text);
             if (Pos != -1)
             {
                 listViewMessages.Items.RemoveAt(Pos);
