@@ -429,7 +429,7 @@ namespace MELVENIX
             // Unlike the list items, the dry and wet checks read the current mask, not the change.
             // They run on every call while the bit stays set, and they resend the LCD icon each
             // time.
-            if (BRATETIA.CheckMask(LastDiagnostic, 0x01000000))
+            if (BRATETIA.CheckMask(LastDiagnostic, BRATETIA.VerificationDiagnosticMask.GB_DIAG_TOO_DRY))
             {
                 lblDryWet.Text = MSGUIRef.GetLocalizedString("Diag_Dry_Finger_Short");
                 // The label is shown and the LCD is updated only when the dry/wet panel is
@@ -460,7 +460,7 @@ namespace MELVENIX
             }
 
             // Clear the dry/wet label if it's visible and no message
-            if (!BRATETIA.CheckMask(LastDiagnostic, 0x01000000) 
+            if (!BRATETIA.CheckMask(LastDiagnostic, BRATETIA.VerificationDiagnosticMask.GB_DIAG_TOO_DRY) 
                 && !BRATETIA.CheckMask(LastDiagnostic, 0x02000000)
                 && panDryWet.Visible)
             {

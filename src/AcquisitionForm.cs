@@ -612,9 +612,8 @@ namespace MELVENIX
             // Runs on the UI thread through Invoke because the scanner library raises this
             // callback from its own thread; Invoke blocks until OnAcquisitionEvent returns, so the
             // value handed back to the library is the handler's result.
-            int RetVal = (int)Invoke(AcqEventDelegate, EventCode, GetFrameErrorCode, EventInfo, FramePtr, FrameSizeX,
-                                     FrameSizeY, CurrentFrameRate, NominalFrameRate, GB_Diagnostic, UserDefinedParameters);
-            return RetVal;
+            return (int)Invoke(AcqEventDelegate, EventCode, GetFrameErrorCode, EventInfo, FramePtr, FrameSizeX,
+                               FrameSizeY, CurrentFrameRate, NominalFrameRate, GB_Diagnostic, UserDefinedParameters);
         }
 
         public int OnAcquisitionEvent(UInt32 EventCode, Int32 GetFrameErrorCode, UInt32 EventInfo, byte[] FramePtr, Int32 FrameSizeX, Int32 FrameSizeY, double CurrentFrameRate,
@@ -655,9 +654,9 @@ namespace MELVENIX
                     // device cancel still processes the frame.
                     if (CancelOperationByUser == false && FramePtr != null)
                     {
-                        RetVal = OnValidFrameAcquired(EventInfo, FramePtr, FrameSizeX, FrameSizeY, CurrentFrameRate, NominalFrameRate, GB_Diagnostic, true);
+                        OnValidFrameAcquired(EventInfo, FramePtr, FrameSizeX, FrameSizeY, CurrentFrameRate, NominalFrameRate, GB_Diagnostic, true);
                     }
-                    // The result of the final-frame call is overwritten, so the value returned to
+                    // The result of the final-frame call is not used, so the value returned to
                     // the library for event 8 is always the one from OnAcquisitionEnd.
                     RetVal = OnAcquisitionEnd(CancelOperationByDevice, CancelOperationByUser);
                     break;
