@@ -2009,7 +2009,7 @@ namespace MELVENIX
             try
             {
                 Rectangle rect = new Rectangle(0, 0, bmpImage.Width, bmpImage.Height);
-                System.Drawing.Imaging.BitmapData bmpupt = bmpImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.WriteOnly,
+                System.Drawing.Imaging.BitmapData bmpData = bmpImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.WriteOnly,
                                                                 System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
                 try
@@ -2017,23 +2017,23 @@ namespace MELVENIX
                     // GDI+ pads each row to a 4-byte stride. For example, a width of 501 gives a
                     // stride of 504, so each row carries 3 pad bytes. Without padding the whole image
                     // is copied at once; otherwise it is copied row by row, skipping the pad.
-                    Int32 padbytes = bmpupt.Stride - bmpImage.Width;
+                    Int32 padbytes = bmpData.Stride - bmpImage.Width;
                     if (padbytes == 0)
                     {
                         // RawImage must hold at least Width*Height bytes. Errors are caught below and
                         // shown in a message box instead of being thrown.
-                        System.Runtime.InteropServices.Marshal.Copy(RawImage, 0, bmpupt.Scan0, bmpImage.Width * bmpImage.Height);
+                        System.Runtime.InteropServices.Marshal.Copy(RawImage, 0, bmpData.Scan0, bmpImage.Width * bmpImage.Height);
                     }
                     else
                     {
                         // Rows are read from the raw buffer Width bytes apart and written Stride bytes
                         // apart in the bitmap.
                         Int32 ImgPos = 0;
-                        Int64 BmpPos = bmpupt.Scan0.ToInt64();
+                        Int64 BmpPos = bmpData.Scan0.ToInt64();
                         for (Int32 i = 0; i < bmpImage.Height; i++)
                         {
                             System.Runtime.InteropServices.Marshal.Copy(RawImage, ImgPos, (IntPtr)BmpPos, bmpImage.Width);
-                            BmpPos += bmpupt.Stride;
+                            BmpPos += bmpData.Stride;
                             ImgPos += bmpImage.Width;
                         }
 
@@ -2041,7 +2041,7 @@ namespace MELVENIX
                 }
                 finally
                 {
-                    bmpImage.UnlockBits(bmpupt);
+                    bmpImage.UnlockBits(bmpData);
                 }
 
             }
@@ -2068,26 +2068,26 @@ namespace MELVENIX
             Rectangle rect = new Rectangle(0, 0, bmpImage.Width, bmpImage.Height);
             // The bitmap must be 8 bpp indexed. Unlike the copy into a bitmap, exceptions here
             // propagate to the caller.
-            System.Drawing.Imaging.BitmapData bmpupt = bmpImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly,
+            System.Drawing.Imaging.BitmapData bmpData = bmpImage.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly,
                                                                             System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
             try
             {
                 // This is the inverse of CopyRawImageIntoBitmap: the padding bytes of each bitmap row
                 // are dropped, so RawImage receives a tightly packed Width*Height array.
-                Int32 padbytes = bmpupt.Stride - bmpImage.Width;
+                Int32 padbytes = bmpData.Stride - bmpImage.Width;
                 if (padbytes == 0)
                 {
-                    System.Runtime.InteropServices.Marshal.Copy(bmpupt.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
+                    System.Runtime.InteropServices.Marshal.Copy(bmpData.Scan0, RawImage, 0, bmpImage.Width * bmpImage.Height);
                 }
                 else
                 {
                     Int32 ImgPos = 0;
-                    Int64 BmpPos = bmpupt.Scan0.ToInt64();
+                    Int64 BmpPos = bmpData.Scan0.ToInt64();
                     for (Int32 i = 0; i < bmpImage.Height; i++)
                     {
                         System.Runtime.InteropServices.Marshal.Copy((IntPtr)BmpPos, RawImage, ImgPos, bmpImage.Width);
-                        BmpPos += bmpupt.Stride;
+                        BmpPos += bmpData.Stride;
                         ImgPos += bmpImage.Width;
                     }
 
@@ -2095,7 +2095,7 @@ namespace MELVENIX
             }
             finally
             {
-                bmpImage.UnlockBits(bmpupt);
+                bmpImage.UnlockBits(bmpData);
             }
         }
 
@@ -2352,65 +2352,65 @@ namespace MELVENIX
         public static String ScannedObjectIDToAN2KFingerID(UInt32 ScanObjID)
         {
 
-            String SOID;
+            String AN2KFingerID;
 
             // Several object IDs share one position code. Any unmapped ID returns the unknown
             // position.
             switch (ScanObjID)
             {
-                case 7: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_INDEX; break;
-                case 10: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_LITTLE; break;
-                case 8: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_MIDDLE; break;
-                case 9: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_RING; break;
-                case 6: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_THUMB; break;
-                case 2: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_INDEX; break;
-                case 5: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_LITTLE; break;
-                case 3: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_MIDDLE; break;
-                case 4: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_RING; break;
-                case 1: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_THUMB; break;
-                case 17: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_INDEX; break;
-                case 20: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_LITTLE; break;
-                case 18: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_MIDDLE; break;
-                case 19: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_RING; break;
-                case 16: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_THUMB; break;
-                case 12: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_INDEX; break;
-                case 15: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_LITTLE; break;
-                case 13: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_MIDDLE; break;
-                case 14: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_RING; break;
-                case 11: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_THUMB; break;
-                case 21: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_2_THUMBS; break;
-                case 22: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_4_FING; break;
-                case 23: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_4_FING; break;
-                case 26: SOID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_LEFT_UPPER_PALM; break;
-                case 27: SOID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_RIGHT_UPPER_PALM; break;
-                case 28: SOID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_LEFT_LOWER_PALM; break;
-                case 29: SOID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_RIGTH_LOWER_PALM; break;
-                case 30: SOID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_LEFT_WRITER_PALM; break;
-                case 31: SOID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_RIGHT_WRITER_PALM; break;
+                case 7: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_INDEX; break;
+                case 10: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_LITTLE; break;
+                case 8: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_MIDDLE; break;
+                case 9: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_RING; break;
+                case 6: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_THUMB; break;
+                case 2: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_INDEX; break;
+                case 5: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_LITTLE; break;
+                case 3: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_MIDDLE; break;
+                case 4: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_RING; break;
+                case 1: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_THUMB; break;
+                case 17: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_INDEX; break;
+                case 20: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_LITTLE; break;
+                case 18: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_MIDDLE; break;
+                case 19: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_RING; break;
+                case 16: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_THUMB; break;
+                case 12: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_INDEX; break;
+                case 15: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_LITTLE; break;
+                case 13: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_MIDDLE; break;
+                case 14: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_RING; break;
+                case 11: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_THUMB; break;
+                case 21: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_2_THUMBS; break;
+                case 22: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_4_FING; break;
+                case 23: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_4_FING; break;
+                case 26: AN2KFingerID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_LEFT_UPPER_PALM; break;
+                case 27: AN2KFingerID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_RIGHT_UPPER_PALM; break;
+                case 28: AN2KFingerID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_LEFT_LOWER_PALM; break;
+                case 29: AN2KFingerID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_RIGTH_LOWER_PALM; break;
+                case 30: AN2KFingerID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_LEFT_WRITER_PALM; break;
+                case 31: AN2KFingerID = NW_AN2K_PALM_POSITIONS.NW_ETFS_15_PLP_RIGHT_WRITER_PALM; break;
                 case 41: 
-                case 71: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_INDEX; break;
+                case 71: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_INDEX; break;
                 case 44: 
-                case 74: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_LITTLE; break;
+                case 74: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_LITTLE; break;
                 case 42: 
-                case 72: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_MIDDLE; break;
+                case 72: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_MIDDLE; break;
                 case 43: 
-                case 73: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_RING; break;
+                case 73: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_RING; break;
                 case 40: 
-                case 70: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_THUMB; break;
+                case 70: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_LEFT_THUMB; break;
                 case 36: 
-                case 66: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_INDEX; break;
+                case 66: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_INDEX; break;
                 case 39: 
-                case 69: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_LITTLE; break;
+                case 69: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_LITTLE; break;
                 case 37: 
-                case 67: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_MIDDLE; break;
+                case 67: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_MIDDLE; break;
                 case 38: 
-                case 68: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_RING; break;
+                case 68: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_RING; break;
                 case 35: 
-                case 65: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_THUMB; break;
-                default: SOID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_UNKNOWN; break;
+                case 65: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_RIGHT_THUMB; break;
+                default: AN2KFingerID = NW_AN2K_FINGER_POSITIONS.NW_ETFS_14_FGP_UNKNOWN; break;
             }
 
-            return SOID;
+            return AN2KFingerID;
         }
 
         public static UInt32 AN2KFingerIDToScannedObjectID(String AN2KFingerID)
