@@ -156,7 +156,7 @@ namespace MELVENIX
                             DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                             if (LCDPresent == true)
                             {
-                                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(31, 0);
+                                GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)LCD_MESSAGE_NAMES.GBMSAPI_NET_LCD_MSG_SEQUENCE_CHECK_NOT_PASSED, 0);
                             }
                             RetVal = false;
                         }
@@ -238,7 +238,7 @@ namespace MELVENIX
                         DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                         if (LCDPresent == true)
                         {
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(31, 0);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)LCD_MESSAGE_NAMES.GBMSAPI_NET_LCD_MSG_SEQUENCE_CHECK_NOT_PASSED, 0);
                         }
                         RetVal = false;
                     }
@@ -250,7 +250,7 @@ namespace MELVENIX
                         DisplayMessage(MSGUIRef.GetLocalizedString("Msg_Sequence_Check_Score"), true);
                         if (LCDPresent == true)
                         {
-                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen(31, 0);
+                            GBMSAPI_NET_ExternalDevicesControlRoutines.GBMSAPI_NET_VUI_LCD_SetPreloadedMessageOnStopScreen((byte)LCD_MESSAGE_NAMES.GBMSAPI_NET_LCD_MSG_SEQUENCE_CHECK_NOT_PASSED, 0);
                         }
                         RetVal = false;
                     }
