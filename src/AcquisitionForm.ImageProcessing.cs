@@ -452,8 +452,8 @@ namespace MELVENIX
 
         /// <summary>
         /// Returns false only when a segment is missing, the session requires all enabled images
-        /// and no unavailability reason is recorded (-1). The interdigital and phalanges areas are never
-        /// required.
+        /// and no unavailability reason is recorded (-1). The interdigital and phalanges areas are
+        /// never required.
         /// </summary>
         private bool AreSegmentsAllFound()
         {

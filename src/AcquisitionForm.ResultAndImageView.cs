@@ -163,9 +163,9 @@ namespace MELVENIX
                         if (BRATETIA.IsUpperPalm(ScannedObject.ScannedObjectID))
                         {
                             string UpperPalmFingerID;
-                            // ScannedObjectID 26 picks the left interdigital and phalanges and any other upper palm
-                            // picks the right ones. These are the same IDs that are skipped in the
-                            // per-finger loop above.
+                            // ScannedObjectID 26 picks the left interdigital and phalanges and any
+                            // other upper palm picks the right ones. These are the same IDs that are
+                            // skipped in the per-finger loop above.
                             if (ScannedObject.ScannedObjectID == 26)
                             {
                                 UpperPalmFingerID = HandPart.LeftInterdigital;

@@ -317,7 +317,8 @@ namespace MELVENIX
                         int NFIQQuality = GetNFIQQuality(OutputData.Segment_List[row].SegmentImagePtr, MaxWidth,
                             MaxHeight, out MinutiaList);
 
-                        // Qualities are stored unless Segmentation, LiveSegmentsEval and FullResPreview are all set.
+                        // Qualities are stored unless Segmentation, LiveSegmentsEval and
+                        // FullResPreview are all set.
                         if (!BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) ||
                             !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) ||
                             !BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.FullResPreview))

@@ -202,8 +202,8 @@ namespace MELVENIX
 
             if (MSGUIRef.DryFingerImageEnhancementSupported)
             {
-                // The initial dry finger setting comes from the DryFingerImageEnhancement session option, and only
-                // when the device supports the enhancement.
+                // The initial dry finger setting comes from the DryFingerImageEnhancement session
+                // option, and only when the device supports the enhancement.
                 chkDryFingerImageEnhancement.Checked = BRATETIA.CheckMask(MSGUIRef.SessionOptions, BRATETIA.SessionOption.DryFingerImageEnhancement);
                 chkDryFingerImageEnhancement.Enabled = true;
             }
@@ -506,8 +506,8 @@ namespace MELVENIX
             }
 
             // LED colour setting during acquisition is switched on when blocking is configured, or
-            // when Segmentation, LiveSegmentsEval and FullResPreview are all set, the same combination that enables
-            // live segmentation on slaps.
+            // when Segmentation, LiveSegmentsEval and FullResPreview are all set, the same
+            // combination that enables live segmentation on slaps.
             if (MSGUIRef.CfgData.BlockAutocaptureLedColorFeedback ||
                (BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.Segmentation) &&
                 BRATETIA.CheckMask(MSGUIRef.AcquisitionOptions, BRATETIA.AcquisitionOption.LiveSegmentsEval) &&
